@@ -200,7 +200,7 @@ namespace Dalrono
 
             WebClient webClient = new WebClient();
             // The request returns at most 100 albums.
-            string pfad = "https://api.deezer.com/user/"+Properties.Settings.Default.deezerpfad+"/albums?output=xml&access_token="+Properties.Settings.Default.token+"&limit=100";
+            string pfad = Properties.Settings.Default.deezerapi + "/user/"+Properties.Settings.Default.deezerpfad+"/albums?output=xml&access_token="+Properties.Settings.Default.token+"&limit=100";
             
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(pfad);
@@ -234,7 +234,7 @@ namespace Dalrono
             if (Properties.Settings.Default.deezerempf == true)
             {
                 WebClient webClient1 = new WebClient();
-                string pfad1 = "https://api.deezer.com/user/" + Properties.Settings.Default.deezerpfad + "/recommendations/albums&output=xml&limit=10?access_token=" + Properties.Settings.Default.token;
+                string pfad1 = Properties.Settings.Default.deezerapi + "/user/" + Properties.Settings.Default.deezerpfad + "/recommendations/albums?output=xml&limit=10&access_token=" + Properties.Settings.Default.token;
 
                 XmlDocument xmlDocc = new XmlDocument();
                 xmlDoc.Load(pfad1);
@@ -344,7 +344,7 @@ namespace Dalrono
             connect.ConnectOfflineMode();
 
             WebClient webClient = new WebClient();
-            string pfad = "https://api.deezer.com/user/" + Properties.Settings.Default.deezerpfad + "/flow?output=xml&access_token=" + Properties.Settings.Default.token;
+            string pfad = Properties.Settings.Default.deezerapi + "/user/" + Properties.Settings.Default.deezerpfad + "/flow?output=xml&access_token=" + Properties.Settings.Default.token;
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(pfad);
@@ -372,7 +372,11 @@ namespace Dalrono
             }
 
             // flowtitel is static, so reopening the flow starts at the same position in the
-            // freshly fetched list.
+            // freshly fetched list; after running past its end it starts at the first track.
+            if (flowtitel >= listBox1.Items.Count)
+            {
+                flowtitel = 0;
+            }
             string trackid0 = listBox1.Items[flowtitel].ToString().Split(',')[0];
             string trackzeit = listBox1.Items[flowtitel].ToString().Split(',')[2];
 
@@ -641,7 +645,7 @@ namespace Dalrono
                     var pb = new PictureBox
                     {
                         SizeMode = PictureBoxSizeMode.Zoom,
-                        Image = GetImageFromURL("https://api.deezer.com/album/" + musikpfad + "/image?size=big"),
+                        Image = GetImageFromURL(Properties.Settings.Default.deezerapi + "/album/" + musikpfad + "/image?size=big"),
                         Width = (((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit)))) * (Convert.ToInt32(Properties.Settings.Default.breit) - 2),
                         Height = Anzeigebereich.Height-70,
                         Margin = new Padding(0, 0, 0, 0),
@@ -1585,6 +1589,7 @@ namespace Dalrono
                 catch
                 {
                     Füllen();
+                    player = false;
                 }; break;
                 case "bild": try
                 {
@@ -1645,7 +1650,7 @@ namespace Dalrono
             if (File.Exists(ziel + "\\hörbuch.xml"))
             {
                 XmlDocument xDoc = new XmlDocument();
-                xDoc.Load(ziel + "\\hörbuch.xml");
+                xDoc.LoadXml(File.ReadAllText(ziel + "\\hörbuch.xml"));
                 XmlNode titel = xDoc.SelectSingleNode("Files/titel");
                 index = Convert.ToInt32(titel.InnerText);
                  axWindowsMediaPlayer1.Ctlcontrols.currentItem = axWindowsMediaPlayer1.currentPlaylist.get_Item(index);
@@ -1743,7 +1748,7 @@ namespace Dalrono
             }
             WebClient webClient = new WebClient();
 
-            string pfad = "https://api.deezer.com/user/"+Properties.Settings.Default.deezerpfad+"/albums&output=xml";
+            string pfad = Properties.Settings.Default.deezerapi + "/user/"+Properties.Settings.Default.deezerpfad+"/albums?output=xml";
             webClient.DownloadFile(pfad, coververzeichnis1+"/deezeralben.xml");
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(coververzeichnis1 + "/deezeralben.xml");
@@ -1944,7 +1949,6 @@ namespace Dalrono
             }
             else
                 control.VerticalScroll.Value = control.VerticalScroll.Minimum;
-            control.PerformLayout();
         }
 
         /// <summary>
@@ -1962,7 +1966,6 @@ namespace Dalrono
             }
             else
                 control.VerticalScroll.Value = control.VerticalScroll.Minimum;
-            control.PerformLayout();
         }
 
         private void Leerfelder()
@@ -2333,6 +2336,7 @@ namespace Dalrono
                         catch
                         {
                         }
+                        timer1.Stop();
 
                         seite = "haupt"; Haupt_Load(sender, e);
                         
@@ -2473,7 +2477,7 @@ namespace Dalrono
                 {
                     using (var client = new WebClient())
                     {
-                        using (var stream = client.OpenRead("http://api.deezer.com"))
+                        using (var stream = client.OpenRead(Properties.Settings.Default.deezerapi))
                         {
                             online = true;
                             Deezerändern();

@@ -1,0 +1,243 @@
+// Steht für das Deezer-Player-SDK, Teil Wiedergabe (DeezerPlayerLib.Engine.Player, PlayerEvent,
+// DeezerPlayerLib.Enum, DeezerPlayer.Model.Song): ein Renderer ohne Ton, nur Zustand. Die Titel
+// liest LoadStream aus der Deezer-Web-API (im Test der Webdienst, über http_proxy erreicht).
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using DeezerPlayer.Model;
+using DeezerPlayerLib.Enum;
+
+namespace DeezerPlayerLib.Enum
+{
+    public enum PLAYER_EVENT_TYPE
+    {
+        PLAYER_EVENT_TRACKCHANGED,
+        PLAYER_EVENT_NEW_TOP
+    }
+
+    public enum QUEUELIST_REPEAT_MODE
+    {
+        QUEUELIST_REPEAT_MODE_NONE,
+        QUEUELIST_REPEAT_MODE_ALL
+    }
+}
+
+namespace DeezerPlayer.Model
+{
+    public class Song
+    {
+        public string Title { get; set; }
+    }
+}
+
+namespace DeezerPlayerLib.Engine
+{
+    public class PlayerEvent
+    {
+        public PLAYER_EVENT_TYPE eventType { get; private set; }
+
+        public PlayerEvent(PLAYER_EVENT_TYPE eventType)
+        {
+            this.eventType = eventType;
+        }
+    }
+
+    /// <summary>
+    /// Eine Warteschlange von Titeln mit der aktuellen Position. Ereignisse gehen eins nach dem
+    /// anderen auf dem eigenen Thread des Players an den Rückruf aus Start.
+    /// </summary>
+    public class Player
+    {
+        private readonly object sperre = new object();
+        private readonly Ereignisfaden ereignisse = new Ereignisfaden("Player-Ereignisse");
+        private Action<Player, PlayerEvent> rückruf;
+        private QUEUELIST_REPEAT_MODE wiederholen = QUEUELIST_REPEAT_MODE.QUEUELIST_REPEAT_MODE_NONE;
+        private List<Song> liste = new List<Song>();
+        private int position;
+        /// <summary>
+        /// Die Position, deren Titelwechsel zuletzt gemeldet wurde; -1 nach LoadStream.
+        /// </summary>
+        private int gemeldet = -1;
+        /// <summary>
+        /// Seit dem letzten LoadStream schon einmal Play: erst dann gibt es einen CurrentSong.
+        /// </summary>
+        private bool gestartet;
+        private bool spielt;
+
+        public Player(Connect connect)
+        {
+            if (connect == null)
+            {
+                throw new ArgumentNullException("connect");
+            }
+        }
+
+        public void Start(Action<Player, PlayerEvent> callback)
+        {
+            lock (sperre)
+            {
+                rückruf = callback;
+            }
+        }
+
+        public void SetRepeatMode(QUEUELIST_REPEAT_MODE mode)
+        {
+            lock (sperre)
+            {
+                wiederholen = mode;
+            }
+        }
+
+        /// <summary>
+        /// "dzmedia:///album/ID" lädt die Titel des Albums, "dzmedia:///track/ID" den einen Titel.
+        /// Die neue Warteschlange ersetzt die alte; sie steht am ersten Titel und spielt nicht.
+        /// </summary>
+        public void LoadStream(string url)
+        {
+            List<Song> neu = Laden(url);
+            lock (sperre)
+            {
+                liste = neu;
+                position = 0;
+                gemeldet = -1;
+                gestartet = false;
+                spielt = false;
+            }
+        }
+
+        public void Play()
+        {
+            lock (sperre)
+            {
+                if (liste.Count == 0 || spielt)
+                {
+                    return;
+                }
+                spielt = true;
+                gestartet = true;
+                if (gemeldet != position)
+                {
+                    gemeldet = position;
+                    Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_TRACKCHANGED);
+                }
+                Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_NEW_TOP);
+            }
+        }
+
+        public void Stop()
+        {
+            lock (sperre)
+            {
+                spielt = false;
+            }
+        }
+
+        public void Next()
+        {
+            Springen(1);
+        }
+
+        public void Previous()
+        {
+            Springen(-1);
+        }
+
+        public Song CurrentSong
+        {
+            get
+            {
+                lock (sperre)
+                {
+                    return gestartet ? liste[position] : null;
+                }
+            }
+        }
+
+        public bool IsPlaying
+        {
+            get
+            {
+                lock (sperre)
+                {
+                    return spielt;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mit QUEUELIST_REPEAT_MODE_ALL geht es vom Ende zum Anfang und umgekehrt, sonst bleibt die
+        /// Position an den Enden stehen.
+        /// </summary>
+        private void Springen(int schritt)
+        {
+            lock (sperre)
+            {
+                int neu = position + schritt;
+                if (neu < 0 || neu >= liste.Count)
+                {
+                    if (wiederholen != QUEUELIST_REPEAT_MODE.QUEUELIST_REPEAT_MODE_ALL || liste.Count == 0)
+                    {
+                        return;
+                    }
+                    neu = (neu + liste.Count) % liste.Count;
+                }
+                position = neu;
+                gemeldet = position;
+                Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_TRACKCHANGED);
+                if (spielt)
+                {
+                    Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_NEW_TOP);
+                }
+            }
+        }
+
+        private void Melden(PLAYER_EVENT_TYPE typ)
+        {
+            Action<Player, PlayerEvent> r = rückruf;
+            if (r != null)
+            {
+                ereignisse.Senden(() => r(this, new PlayerEvent(typ)));
+            }
+        }
+
+        /// <summary>
+        /// Liest die Titel synchron aus der Web-API. Eine Fehlerantwort oder ein Netzfehler ergibt
+        /// eine leere Liste.
+        /// </summary>
+        private static List<Song> Laden(string url)
+        {
+            List<Song> titel = new List<Song>();
+            string[] teile = url.Replace("dzmedia:///", "").Split('/');
+            try
+            {
+                XmlDocument xmlDoc = new XmlDocument();
+                if (teile.Length == 2 && teile[0] == "album")
+                {
+                    xmlDoc.Load("http://api.deezer.com/album/" + teile[1] + "/tracks?output=xml");
+                    foreach (XmlNode node in xmlDoc.SelectNodes("/root/data/track/title"))
+                    {
+                        titel.Add(new Song { Title = node.InnerText });
+                    }
+                }
+                else if (teile.Length == 2 && teile[0] == "track")
+                {
+                    xmlDoc.Load("http://api.deezer.com/track/" + teile[1] + "?output=xml");
+                    XmlNode node = xmlDoc.SelectSingleNode("/root/title");
+                    if (node != null)
+                    {
+                        titel.Add(new Song { Title = node.InnerText });
+                    }
+                }
+                else
+                {
+                    Console.Error.WriteLine("Player: unbekannter Stream " + url);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("Player: " + url + ": " + e.Message);
+            }
+            return titel;
+        }
+    }
+}

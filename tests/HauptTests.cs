@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Dalrono;
+using Tobii.TecSDK.Client;
+using Tobii.TecSDK.Client.Interaction.Forms;
+using Xunit;
+using Einstellung = Dalrono.Properties.Settings;
+
+namespace HauptTests
+{
+    public class HauptTests : Hilfe
+    {
+        [Fact]
+        public void Start_zeigt_Werkzeugleiste_und_Fehlermeldung()
+        {
+            Einstellung.Default.schließen = true;
+            Starten("haupt");
+            Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos" }, Knöpfe(Leiste).Take(6).Select(b => b.Text));
+            Assert.Empty(Knöpfe(Bereich));
+            haupt.Dispose();
+
+            string meldung = "Die Datei fehlt: C:\\Musik";
+            Starten(meldung);
+            Assert.Equal("haupt", Feld<string>("seite"));
+            Fehler fehler = Application.OpenForms.OfType<Fehler>().Single();
+            Assert.Contains(fehler.Controls.OfType<Label>(), l => l.Text == meldung);
+            Drücken(fehler, "OK");
+            Assert.True(fehler.IsDisposed || !fehler.Visible);
+        }
+
+        [Fact]
+        public void Musikordner_spielt_als_Wiedergabeliste()
+        {
+            Anlegen("Musik/Album", "a.mp3", "b.mp3", "cover.jpg");
+            Anlegen("Musik/Leer", "text.txt");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Starten("musik");
+            Button album = Knöpfe(Bereich).Single(b => ((string)b.Tag).EndsWith("Album"));
+            Assert.NotNull(album.BackgroundImage);
+            Assert.Equal("Leer", Knöpfe(Bereich).Single(b => b != album).Text);
+
+            Klicken(album);
+            Assert.Equal(WMPLib.WMPPlayState.wmppsPlaying, Spieler.playState);
+            Assert.Equal("a", Spieler.currentPlaylist.get_Item(0).name);
+            Assert.Equal("b", Spieler.currentPlaylist.get_Item(1).name);
+            Assert.Equal("a", haupt.titel.Text);
+            Assert.NotNull(Bereich.Controls.OfType<PictureBox>().Single().Image);
+            Drücken(Bereich, "Weiter");
+            Assert.Equal("b", haupt.titel.Text);
+            Drücken(Bereich, "Zurück");
+            Assert.Equal("a", haupt.titel.Text);
+        }
+
+        [Fact]
+        public void Hörbuch_setzt_fort_und_speichert_beim_Verlassen()
+        {
+            string buch = Anlegen("Musik/Hörbuch Eins", "1.mp3", "2.mp3", "3.mp3");
+            File.WriteAllText(buch + "\\hörbuch.xml", "<Files><titel>1</titel><zeit>42</zeit></Files>");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Starten("musik");
+            Klicken(Knöpfe(Bereich).Single());
+            Assert.Equal("2", haupt.titel.Text);
+            Assert.InRange(Spieler.Ctlcontrols.currentPosition, 42, 50);
+
+            Drücken(Bereich, "Weiter");
+            Spieler.Ctlcontrols.currentPosition = 7;
+            Drücken(Leiste, "zurück");
+            Drücken(Leiste, "zurück");
+            Assert.Equal("haupt", Feld<string>("seite"));
+            Assert.Equal(WMPLib.WMPPlayState.wmppsStopped, Spieler.playState);
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml(File.ReadAllText(buch + "\\hörbuch.xml"));
+            Assert.Equal("2", xml.SelectSingleNode("Files/titel").InnerText);
+            Assert.InRange(Convert.ToDouble(xml.SelectSingleNode("Files/zeit").InnerText), 7, 15);
+        }
+
+        [Fact]
+        public void Bilderbuch_blättert_mit_Ton_und_endet_in_der_Liste()
+        {
+            string buch = Anlegen("Bücher/Raupe", "Seite1.jpg", "Seite2.jpg");
+            string[] seiten = Directory.GetFiles(buch, "*.jpg");
+            Einstellung.Default.buchpfad = Path.Combine(ordner, "Bücher");
+            Starten("buch");
+            Klicken(Knöpfe(Bereich).Single());
+            PictureBox seite = Feld<PictureBox>("pictureBox1");
+            Assert.Equal(seiten[0], seite.ImageLocation);
+            Assert.Equal(seiten[0].Replace(".jpg", ".wav"), Feld<string>("musikpfad"));
+            Assert.Contains(Knöpfe(Bereich), b => b.Text == "Ton wiedergeben");
+
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(seiten[1], seite.ImageLocation);
+            Assert.Equal(seiten[1].Replace(".jpg", ".wav"), Feld<string>("musikpfad"));
+            Drücken(Bereich, "zurück");
+            Assert.Equal(seiten[0], seite.ImageLocation);
+            Drücken(Bereich, "Nächste Seite");
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(buch, Knöpfe(Bereich).Single().Tag);
+        }
+
+        [Fact]
+        public void Bilderbuch_nach_der_letzten_Seite_führt_zurück_einmal_zur_Hauptseite()
+        {
+            Anlegen("Bücher/Raupe", "Seite1.jpg");
+            Einstellung.Default.buchpfad = Path.Combine(ordner, "Bücher");
+            Starten("buch");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Bereich, "Nächste Seite");
+            Drücken(Leiste, "zurück");
+            Assert.Equal("haupt", Feld<string>("seite"));
+        }
+
+        [Fact]
+        public void Bilder_blättern_und_enden_in_der_Liste()
+        {
+            string ordnerbilder = Anlegen("Bilder/Urlaub", "1.jpg", "2.jpg");
+            string[] bilder = Directory.GetFiles(ordnerbilder, "*.jpg");
+            Einstellung.Default.bildpfad = Path.Combine(ordner, "Bilder");
+            Starten("bild");
+            Klicken(Knöpfe(Bereich).Single());
+            PictureBox bild = Feld<PictureBox>("pictureBox1");
+            Assert.Equal(bilder[0], bild.ImageLocation);
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(bilder[1], bild.ImageLocation);
+            Drücken(Bereich, "zurück");
+            Assert.Equal(bilder[0], bild.ImageLocation);
+            Drücken(Bereich, "Nächste Seite");
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(ordnerbilder, Knöpfe(Bereich).Single().Tag);
+            Assert.False(Feld<bool>("player"));
+        }
+
+        [Fact]
+        public void Video_füllt_die_Kachelfläche_und_sein_Ende_zeigt_die_Liste()
+        {
+            string videos = Anlegen("Videos/Tiere", "Hund.mp4", "Hund.jpg", "Katze.AVI");
+            Einstellung.Default.videopfad = Path.Combine(ordner, "Videos");
+            Starten("video");
+            Button hund = Knöpfe(Bereich).Single();
+            Assert.NotNull(hund.BackgroundImage);
+            Klicken(hund);
+            Assert.Equal(Path.Combine(videos, "Hund.mp4"), Spieler.URL);
+            Assert.Equal(WMPLib.WMPPlayState.wmppsPlaying, Spieler.playState);
+            Assert.Same(Bereich, Spieler.Parent);
+            Assert.Equal(Bereich.Width - 15, Spieler.Width);
+            Assert.Equal(Bereich.Height, Spieler.Height);
+
+            Spieler.Ctlcontrols.stop();
+            Assert.Equal(hund.Tag, Knöpfe(Bereich).Single().Tag);
+        }
+
+        [Fact]
+        public void Mehr_Kacheln_als_ein_Bildschirm_blättern_zeilenweise()
+        {
+            Einstellung.Default.breit = 2;
+            Einstellung.Default.hoch = 2;
+            for (int n = 0; n < 6; n++) Anlegen("Bilder/Ordner" + n);
+            Einstellung.Default.bildpfad = Path.Combine(ordner, "Bilder");
+            Starten("bild");
+            Assert.Equal(0, Bereich.VerticalScroll.Value);
+            Drücken(Leiste, "Nach unten");
+            Assert.Equal(Bereich.Height, Bereich.VerticalScroll.Value);
+            Drücken(Leiste, "Nach unten");
+            Drücken(Leiste, "Nach oben");
+            Assert.Equal(Bereich.Height, Bereich.VerticalScroll.Value);
+            Drücken(Leiste, "Nach oben");
+            Assert.Equal(0, Bereich.VerticalScroll.Value);
+        }
+
+        [Fact]
+        public void Zurück_führt_vom_Spieler_zur_Liste_und_zur_Hauptseite()
+        {
+            Anlegen("Musik/Album", "a.mp3");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Starten("musik");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Leiste, "zurück");
+            Assert.Equal("musik", Feld<string>("seite"));
+            Assert.Single(Knöpfe(Bereich));
+            Assert.Equal(WMPLib.WMPPlayState.wmppsPlaying, Spieler.playState);
+            Drücken(Leiste, "zurück");
+            Assert.Equal("haupt", Feld<string>("seite"));
+            Assert.Equal(WMPLib.WMPPlayState.wmppsStopped, Spieler.playState);
+            Assert.Empty(Knöpfe(Bereich));
+        }
+
+        [Fact]
+        public void Tasten_F1_übernimmt_gespeicherte_Einstellungen_und_F4_schließt()
+        {
+            Starten("haupt");
+            var uhr = new Timer { Interval = 200 };
+            uhr.Tick += (s, e) =>
+            {
+                Einstellungen fenster = Application.OpenForms.OfType<Einstellungen>().FirstOrDefault();
+                if (fenster == null) return;
+                uhr.Stop();
+                var grid = fenster.Controls.OfType<PropertyGrid>().Single();
+                ((Einstellung)grid.SelectedObject).breit = 3;
+                fenster.Close();
+            };
+            uhr.Start();
+            Taste(Keys.F1);
+            Assert.Equal(Leiste.Width / 3 - 10, Knöpfe(Leiste).First().Width);
+            Einstellung.Default.Reload();
+            Assert.Equal(3, Einstellung.Default.breit);
+
+            Taste(Keys.F4);
+            Assert.True(haupt.IsDisposed || !haupt.Visible);
+        }
+
+        [Fact]
+        public void Lauter_und_leiser_senden_Lautstärkeschritte()
+        {
+            Anlegen("Musik/Album", "a.mp3");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Starten("musik");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Bereich, "lauter");
+            Drücken(Bereich, "leiser");
+        }
+
+        [Fact]
+        public void Tobiifeld_holt_die_Anwendung_nach_vorn()
+        {
+            Einstellung.Default.tobii = true;
+            Einstellung.Default.anwendung = "gibtesnicht";
+            Starten("haupt");
+            Drücken(Leiste, "Tobii");
+        }
+
+        [Fact]
+        public void Pausefeld_schaltet_die_Blicksteuerung_aus_und_ein()
+        {
+            Einstellung.Default.tobii = true;
+            Einstellung.Default.pause = true;
+            Starten("haupt");
+            Assert.Equal(InteractionMode.Interactive, TecClient.InteractionMode);
+            Drücken(Leiste, "Pause");
+            Assert.Equal(InteractionMode.NotInteractive, TecClient.InteractionMode);
+            Assert.True(Knöpfe(Leiste).Single(b => b.Text == "Pause").GetInteractionRegion().AlwaysInteractive);
+            Drücken(Leiste, "Pause");
+            Assert.Equal(InteractionMode.Interactive, TecClient.InteractionMode);
+        }
+
+        [Fact]
+        public void Mit_tobii_ist_das_Fenster_blickgesteuert_das_Cover_nicht()
+        {
+            Anlegen("Musik/Album", "a.mp3", "cover.jpg");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Einstellung.Default.tobii = true;
+            Starten("musik");
+            Assert.True(haupt.GetInteractionRegion().IsInteractive);
+            Klicken(Knöpfe(Bereich).Single());
+            Assert.False(Bereich.Controls.OfType<PictureBox>().Single().GetInteractionRegion().IsInteractionRegion);
+        }
+    }
+}
