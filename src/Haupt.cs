@@ -275,8 +275,11 @@ namespace Dalrono
         private static Image GetImageFromURL(string url)
         {
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
-            System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
-            return Image.FromStream(response.GetResponseStream());
+            // The response is closed once the picture is copied; an open one holds its connection.
+            using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
+            {
+                return new Bitmap(Image.FromStream(response.GetResponseStream()));
+            }
         }
 
         private static void OnConnect(Connect connect, ConnectEvent connectEvent)

@@ -35,7 +35,7 @@ namespace HauptTests
             Directory.CreateDirectory(ordner);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             haupt?.Dispose();
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
