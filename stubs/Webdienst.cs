@@ -29,12 +29,12 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Startet den Dienst auf einem Hintergrund-Thread. datei ersetzt Webdienst.xml neben der
-        /// Assembly. Stop() oder Close() am Ergebnis beendet ihn.
+        /// Startet den Dienst auf einem Hintergrund-Thread. Stop() oder Close() am Ergebnis beendet
+        /// ihn.
         /// </summary>
-        public static HttpListener Starten(int port, string datei = null)
+        public static HttpListener Starten(int port)
         {
-            XElement daten = XDocument.Load(datei ?? Path.Combine(Path.GetDirectoryName(typeof(Webdienst).Assembly.Location), "Webdienst.xml")).Root;
+            XElement daten = XDocument.Load(Path.Combine(Path.GetDirectoryName(typeof(Webdienst).Assembly.Location), "Webdienst.xml")).Root;
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://*:" + port + "/");
             listener.Start();
@@ -80,7 +80,7 @@ namespace Stubs
                 Match bild = Regex.Match(pfad, @"^/album/(\d+)/image$");
                 if (feed != null)
                 {
-                    Senden(c, Xml(Rss(feed, "http://" + host + pfad)), "application/rss+xml; charset=utf-8");
+                    Senden(c, Xml(Rss(feed)), "application/rss+xml; charset=utf-8");
                 }
                 else if (bild.Success && Suchen(daten, "album", bild.Groups[1].Value) != null)
                 {
@@ -131,18 +131,13 @@ namespace Stubs
                     return new XElement("root", new XElement("data",
                         benutzer.Elements("flow").Select(f => Suchen(daten, "lied", (string)f.Attribute("lied"))).Take(limit).Select(l =>
                             new XElement("track", Lied(l), new XElement("album",
-                                new XElement("id", (string)l.Parent.Attribute("id")),
-                                new XElement("title", (string)l.Parent.Attribute("titel")),
                                 new XElement("cover_medium", Cover(host, l.Parent, "medium")))))));
                 }
                 List<XElement> alben = benutzer.Elements(m.Groups[2].Value == "albums" ? "gespeichert" : "empfohlen").Select(g => Suchen(daten, "album", (string)g.Attribute("album"))).ToList();
                 XElement antwort = new XElement("root",
                     new XElement("data", alben.Take(limit).Select(a => new XElement("album",
                         new XElement("id", (string)a.Attribute("id")),
-                        new XElement("title", (string)a.Attribute("titel")),
-                        new XElement("cover_small", Cover(host, a, "small")),
-                        new XElement("cover_medium", Cover(host, a, "medium"))))),
-                    new XElement("total", alben.Count));
+                        new XElement("cover_small", Cover(host, a, "small"))))));
                 if (m.Groups[2].Value == "albums")
                 {
                     // Die Prüfsumme hängt an der ganzen Liste, nicht an limit.
@@ -161,8 +156,7 @@ namespace Stubs
                     return Fehler("DataException", "no data", 800);
                 }
                 return new XElement("root",
-                    new XElement("data", album.Elements("lied").Take(limit).Select(l => new XElement("track", Lied(l)))),
-                    new XElement("total", album.Elements("lied").Count()));
+                    new XElement("data", album.Elements("lied").Take(limit).Select(l => new XElement("track", Lied(l)))));
             }
 
             m = Regex.Match(pfad, @"^/track/(\d+)$");
@@ -206,17 +200,14 @@ namespace Stubs
                 new XElement("type", typ), new XElement("message", text), new XElement("code", code)));
         }
 
-        private static XElement Rss(XElement feed, string adresse)
+        private static XElement Rss(XElement feed)
         {
             return new XElement("rss", new XAttribute("version", "2.0"),
                 new XElement("channel",
                     new XElement("title", (string)feed.Attribute("titel")),
-                    new XElement("link", adresse),
-                    new XElement("description", (string)feed.Attribute("titel")),
                     feed.Elements("beitrag").Select(b => new XElement("item",
                         new XElement("title", (string)b.Attribute("titel")),
-                        new XElement("enclosure", new XAttribute("url", (string)b.Attribute("url")), new XAttribute("length", 0), new XAttribute("type", "video/mp4")),
-                        new XElement("guid", (string)b.Attribute("url"))))));
+                        new XElement("enclosure", new XAttribute("url", (string)b.Attribute("url")), new XAttribute("type", "video/mp4"))))));
         }
 
         /// <summary>

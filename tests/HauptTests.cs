@@ -204,6 +204,8 @@ namespace HauptTests
             Assert.Equal(Leiste.Width / 3 - 10, Knöpfe(Leiste).First().Width);
             Einstellung.Default.Reload();
             Assert.Equal(3, Einstellung.Default.breit);
+            Assert.Equal("DimGray", Einstellung.Default.toolbar.Name);
+            Assert.Equal("https://api.deezer.com", Einstellung.Default.deezerapi);
 
             Taste(Keys.F4);
             Assert.True(haupt.IsDisposed || !haupt.Visible);

@@ -22,7 +22,7 @@ namespace HauptTests
     {
         static Hilfe()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "HauptTests-" + Process.GetCurrentProcess().Id));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "HauptTests-Einstellungen"));
         }
 
         protected readonly string ordner = Path.Combine(Path.GetTempPath(), "HauptTests-" + Guid.NewGuid().ToString("N"));
