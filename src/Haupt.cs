@@ -1720,6 +1720,7 @@ namespace Dalrono
             // Marks that a player view is open, so the back field returns to the section list
             // instead of leaving the section.
             player = true;
+            Focus();
         }
 
         /// <summary>
@@ -2466,6 +2467,9 @@ namespace Dalrono
             }
             Toolbarleiste();
             Tobiifertig();
+            // Under Mono the keys F1, F4 and F5 no longer reach the form once the control that
+            // had the focus is cleared away; the form takes the focus back after each rebuild.
+            Focus();
         }
 
         /// <summary>
