@@ -1653,6 +1653,8 @@ namespace Dalrono
             if (File.Exists(ziel + "\\hörbuch.xml"))
             {
                 XmlDocument xDoc = new XmlDocument();
+                // Read as a file, the name File.Exists checked and Hörbuchsave writes: Load would take
+                // it as an address, where Mono turns the backslash into a folder.
                 xDoc.LoadXml(File.ReadAllText(ziel + "\\hörbuch.xml"));
                 XmlNode titel = xDoc.SelectSingleNode("Files/titel");
                 index = Convert.ToInt32(titel.InnerText);
