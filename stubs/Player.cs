@@ -55,21 +55,14 @@ namespace DeezerPlayerLib.Engine
         private List<Song> liste = new List<Song>();
         private int position;
         /// <summary>
-        /// Die Position, deren Titelwechsel zuletzt gemeldet wurde; -1 nach LoadStream.
-        /// </summary>
-        private int gemeldet = -1;
-        /// <summary>
-        /// Seit dem letzten LoadStream schon einmal Play: erst dann gibt es einen CurrentSong.
+        /// Seit dem letzten LoadStream schon einmal Play: erst dann gibt es einen CurrentSong, und
+        /// das erste Play meldet den Titelwechsel.
         /// </summary>
         private bool gestartet;
         private bool spielt;
 
         public Player(Connect connect)
         {
-            if (connect == null)
-            {
-                throw new ArgumentNullException("connect");
-            }
         }
 
         public void Start(Action<Player, PlayerEvent> callback)
@@ -99,7 +92,6 @@ namespace DeezerPlayerLib.Engine
             {
                 liste = neu;
                 position = 0;
-                gemeldet = -1;
                 gestartet = false;
                 spielt = false;
             }
@@ -114,10 +106,9 @@ namespace DeezerPlayerLib.Engine
                     return;
                 }
                 spielt = true;
-                gestartet = true;
-                if (gemeldet != position)
+                if (!gestartet)
                 {
-                    gemeldet = position;
+                    gestartet = true;
                     Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_TRACKCHANGED);
                 }
                 Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_NEW_TOP);
@@ -182,7 +173,6 @@ namespace DeezerPlayerLib.Engine
                     neu = (neu + liste.Count) % liste.Count;
                 }
                 position = neu;
-                gemeldet = position;
                 Melden(PLAYER_EVENT_TYPE.PLAYER_EVENT_TRACKCHANGED);
                 if (spielt)
                 {

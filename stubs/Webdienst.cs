@@ -78,15 +78,16 @@ namespace Stubs
 
                 XElement feed = daten.Elements("feed").FirstOrDefault(f => (string)f.Attribute("pfad") == pfad);
                 Match bild = Regex.Match(pfad, @"^/album/(\d+)/image$");
+                XElement album = bild.Success ? Suchen(daten, "album", bild.Groups[1].Value) : null;
                 if (feed != null)
                 {
                     Senden(c, Xml(Rss(feed)), "application/rss+xml; charset=utf-8");
                 }
-                else if (bild.Success && Suchen(daten, "album", bild.Groups[1].Value) != null)
+                else if (album != null)
                 {
                     string größe;
                     abfrage.TryGetValue("size", out größe);
-                    Senden(c, Bild((string)Suchen(daten, "album", bild.Groups[1].Value).Attribute("farbe"), größe), "image/png");
+                    Senden(c, Bild((string)album.Attribute("farbe"), größe), "image/png");
                 }
                 else
                 {
