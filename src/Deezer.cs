@@ -6,9 +6,9 @@ using System.Xml;
 namespace Dalrono
 {
     /// <summary>
-    /// Aktualisiert die gespeicherten Deezer-Daten: die Prüfsumme der Albenliste, die
-    /// Deezervergleich gerade gespeichert hat, wird in deezercheck übernommen. Mit true geschieht
-    /// das gleich beim Anzeigen, danach schließt sich das Fenster.
+    /// Updates the stored Deezer data: the checksum of the album list that Deezervergleich has
+    /// just saved is copied into deezercheck. With true this happens as soon as the window is
+    /// shown; afterwards the window closes.
     /// </summary>
     public class Deezer : Form
     {

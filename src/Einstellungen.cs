@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace Dalrono
 {
     /// <summary>
-    /// Das Einstellungsfenster (F1): jede Einstellung ist bearbeitbar und wird beim Schließen
-    /// gespeichert.
+    /// The settings window (F1): every setting can be edited and is saved when the window is
+    /// closed.
     /// </summary>
     public class Einstellungen : Form
     {

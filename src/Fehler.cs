@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace Dalrono
 {
     /// <summary>
-    /// Zeigt eine Fehlermeldung; das Feld darunter schließt das Fenster.
+    /// Shows an error message; the button below it closes the window.
     /// </summary>
     public class Fehler : Form
     {

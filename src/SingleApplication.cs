@@ -6,8 +6,8 @@ namespace SingleInstance
     public static class SingleApplication
     {
         /// <summary>
-        /// Die Fensterbefehle aus user32, mit denen Tobii_Click das Fenster einer anderen
-        /// Anwendung nach vorn holt.
+        /// The window functions from user32 that Tobii_Click uses to bring another application's
+        /// window to the front.
         /// </summary>
         public static class SafeNativeMethods
         {

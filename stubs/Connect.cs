@@ -1,6 +1,6 @@
-// Steht für das Deezer-Player-SDK, Teil Verbindung (DeezerPlayerLib.Engine: ConnectConfig, Connect,
-// ConnectEvent): nimmt die Aufträge an und meldet sie als Ereignis an ccConnectEventCb, eins nach
-// dem anderen auf einem eigenen Hintergrund-Thread. Es gibt keine echte Verbindung.
+// Stand-in for the Deezer player SDK, connection part (DeezerPlayerLib.Engine: ConnectConfig,
+// Connect, ConnectEvent): accepts the requests and reports them as events to ccConnectEventCb, one
+// after another on a background thread of its own. There is no real connection.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -19,7 +19,7 @@ namespace DeezerPlayerLib.Engine
     public class ConnectEvent
     {
         /// <summary>
-        /// Was geschehen ist, als Text (wird nur ausgegeben).
+        /// What happened, as text (only printed).
         /// </summary>
         public string eventType { get; private set; }
 
@@ -70,8 +70,8 @@ namespace DeezerPlayerLib.Engine
     }
 
     /// <summary>
-    /// Liefert Ereignisse in ihrer Reihenfolge eins nach dem anderen auf einem Hintergrund-Thread
-    /// aus, nie im Aufruf, der sie ausgelöst hat. Der Thread läuft, solange etwas ansteht.
+    /// Delivers events in order, one after another, on a background thread, never within the call
+    /// that raised them. The thread runs as long as something is pending.
     /// </summary>
     internal class Ereignisfaden
     {

@@ -1,6 +1,6 @@
-// Steht für das Deezer-Player-SDK, Teil Wiedergabe (DeezerPlayerLib.Engine.Player, PlayerEvent,
-// DeezerPlayerLib.Enum, DeezerPlayer.Model.Song): ein Renderer ohne Ton, nur Zustand. Die Titel
-// liest LoadStream aus der Deezer-Web-API (im Test der Webdienst, über http_proxy erreicht).
+// Stand-in for the Deezer player SDK, playback part (DeezerPlayerLib.Engine.Player, PlayerEvent,
+// DeezerPlayerLib.Enum, DeezerPlayer.Model.Song): a renderer without sound, only state. LoadStream
+// reads the tracks from the Deezer web API (in tests the Webdienst, reached via http_proxy).
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -43,8 +43,8 @@ namespace DeezerPlayerLib.Engine
     }
 
     /// <summary>
-    /// Eine Warteschlange von Titeln mit der aktuellen Position. Ereignisse gehen eins nach dem
-    /// anderen auf dem eigenen Thread des Players an den Rückruf aus Start.
+    /// A queue of tracks with the current position. Events go one after another, on the player's
+    /// own thread, to the callback passed to Start.
     /// </summary>
     public class Player
     {
@@ -55,8 +55,8 @@ namespace DeezerPlayerLib.Engine
         private List<Song> liste = new List<Song>();
         private int position;
         /// <summary>
-        /// Seit dem letzten LoadStream schon einmal Play: erst dann gibt es einen CurrentSong, und
-        /// das erste Play meldet den Titelwechsel.
+        /// Play has been called since the last LoadStream: only then is there a CurrentSong, and
+        /// the first Play reports the track change.
         /// </summary>
         private bool gestartet;
         private bool spielt;
@@ -82,8 +82,8 @@ namespace DeezerPlayerLib.Engine
         }
 
         /// <summary>
-        /// "dzmedia:///album/ID" lädt die Titel des Albums, "dzmedia:///track/ID" den einen Titel.
-        /// Die neue Warteschlange ersetzt die alte; sie steht am ersten Titel und spielt nicht.
+        /// "dzmedia:///album/ID" loads the album's tracks, "dzmedia:///track/ID" that one track.
+        /// The new queue replaces the old one; it is at the first track and not playing.
         /// </summary>
         public void LoadStream(string url)
         {
@@ -156,8 +156,8 @@ namespace DeezerPlayerLib.Engine
         }
 
         /// <summary>
-        /// Mit QUEUELIST_REPEAT_MODE_ALL geht es vom Ende zum Anfang und umgekehrt, sonst bleibt die
-        /// Position an den Enden stehen.
+        /// With QUEUELIST_REPEAT_MODE_ALL it wraps from the end to the start and vice versa;
+        /// otherwise the position stays put at the ends.
         /// </summary>
         private void Springen(int schritt)
         {
@@ -191,8 +191,8 @@ namespace DeezerPlayerLib.Engine
         }
 
         /// <summary>
-        /// Liest die Titel synchron aus der Web-API. Eine Fehlerantwort oder ein Netzfehler ergibt
-        /// eine leere Liste.
+        /// Reads the tracks synchronously from the web API. An error response or a network error
+        /// yields an empty list.
         /// </summary>
         private static List<Song> Laden(string url)
         {

@@ -1,7 +1,7 @@
-// Steht für das Netz: die Deezer-Web-API (api.deezer.com, XML-Antworten) und die vier
-// Nachrichten-Podcasts aus Haupt.News() (RSS 2.0), mit den Daten aus Webdienst.xml. Ein
-// HttpListener mit dem Präfix http://*:PORT/ beantwortet direkte Anfragen und Proxy-Anfragen
-// (http_proxy) gleich; gewählt wird nach dem Pfad der Adresse.
+// Stand-in for the network: the Deezer web API (api.deezer.com, XML responses) and the four
+// news podcasts from Haupt.News() (RSS 2.0), with the data from Webdienst.xml. An
+// HttpListener with the prefix http://*:PORT/ answers direct requests and proxy requests
+// (http_proxy) alike; the response is chosen by the path of the URL.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -20,7 +20,7 @@ namespace Stubs
     public static class Webdienst
     {
         /// <summary>
-        /// "Stubs.exe PORT": läuft, bis der Prozess beendet wird.
+        /// "Stubs.exe PORT": runs until the process is terminated.
         /// </summary>
         static void Main(string[] args)
         {
@@ -29,8 +29,8 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Startet den Dienst auf einem Hintergrund-Thread. Stop() oder Close() am Ergebnis beendet
-        /// ihn.
+        /// Starts the service on a background thread. Stop() or Close() on the result stops
+        /// it.
         /// </summary>
         public static HttpListener Starten(int port)
         {
@@ -63,7 +63,7 @@ namespace Stubs
 
         private static void Beantworten(HttpListenerContext c, XElement daten)
         {
-            // Bei einer Proxy-Anfrage steht in RawUrl die ganze Adresse, sonst nur Pfad und Abfrage.
+            // For a proxy request RawUrl holds the full URL, otherwise only the path and query.
             string roh = c.Request.RawUrl;
             string host = c.Request.Headers["Host"];
             try
@@ -108,8 +108,8 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Die Deezer-Routen. Ein unbekannter Pfad oder eine unbekannte Id ergibt wie bei der echten
-        /// API eine Fehlerantwort root/error.
+        /// The Deezer routes. An unknown path or an unknown id yields, as with the real API, an
+        /// error response root/error.
         /// </summary>
         private static XElement Api(string pfad, Dictionary<string, string> abfrage, string host, XElement daten)
         {
@@ -141,7 +141,7 @@ namespace Stubs
                         new XElement("cover_small", Cover(host, a, "small"))))));
                 if (m.Groups[2].Value == "albums")
                 {
-                    // Die Prüfsumme hängt an der ganzen Liste, nicht an limit.
+                    // The checksum depends on the whole list, not on limit.
                     byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(string.Join(",", alben.Select(a => (string)a.Attribute("id")))));
                     antwort.Add(new XElement("checksum", BitConverter.ToString(hash).Replace("-", "").ToLower()));
                 }
@@ -212,7 +212,7 @@ namespace Stubs
         }
 
         /// <summary>
-        /// Das Cover eines Albums: ein Quadrat in seiner Farbe, so groß wie size verlangt.
+        /// An album's cover: a square in its color, as large as size asks for.
         /// </summary>
         private static byte[] Bild(string farbe, string größe)
         {
