@@ -817,7 +817,7 @@ namespace Dalrono
                 string[] picture;
 
                 if (Directory.Exists(dir.FullName))
-                    picture = Directory.GetFiles(dir.FullName, "*.jpg");
+                    picture = Directory.GetFiles(dir.FullName, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
                 else
                     picture = new string[0];
 
@@ -869,10 +869,10 @@ namespace Dalrono
                     var searchOption = SearchOption.AllDirectories;
                     // Searches subfolders as well. wma files are used only when the folder tree
                     // holds no mp3 at all.
-                    var files = Directory.GetFiles(buch, "*.mp3", searchOption);
+                    var files = Directory.GetFiles(buch, "*.mp3", searchOption).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
                     if (files.Count() <= 0)
                     {
-                        files = Directory.GetFiles(buch, "*.wma", searchOption);
+                        files = Directory.GetFiles(buch, "*.wma", searchOption).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
                     }
                     int i = 0;
 
@@ -884,8 +884,8 @@ namespace Dalrono
                         foreach (var item in files)
                         {
                             WMPLib.IWMPMedia media = axWindowsMediaPlayer1.newMedia(item);
-                            // Inserting at the running position keeps the playlist in the order
-                            // returned by Directory.GetFiles.
+                            // Inserting at the running position keeps the playlist in name order,
+                            // as NTFS returns the files; other file systems return them unsorted.
                             axWindowsMediaPlayer1.currentPlaylist.insertItem(i, media);
                             i++;
                         }
@@ -963,7 +963,7 @@ namespace Dalrono
 
             string[] picture;
             if (Directory.Exists(buch))
-                picture = Directory.GetFiles(buch, "*.jpg");
+                picture = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             else
                 picture = new string[0];
 
@@ -992,7 +992,7 @@ namespace Dalrono
 
             // titel is one label reused across music views. PlayStateChange keeps it showing the
             // playing track's name.
-            titel.Text=axWindowsMediaPlayer1.currentMedia.name;
+            titel.Text=axWindowsMediaPlayer1.currentMedia?.name;
             titel.Parent = Anzeigebereich;
             titel.BackColor = Properties.Settings.Default.musikfeld;
             titel.TextAlign = ContentAlignment.TopCenter;
@@ -1059,7 +1059,7 @@ namespace Dalrono
                 string[] picture;
 
                 if (Directory.Exists(dir.FullName))
-                    picture = Directory.GetFiles(dir.FullName, "*.jpg");
+                    picture = Directory.GetFiles(dir.FullName, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
                 else
                     picture = new string[0];
 
@@ -1120,7 +1120,7 @@ namespace Dalrono
             
             string[] picture;
             if (Directory.Exists(buch))
-                picture = Directory.GetFiles(buch, "*.jpg");
+                picture = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             else
                 picture = new string[0];
 
@@ -1189,9 +1189,9 @@ namespace Dalrono
                 bahn.Text = "Ton wiedergeben";
             }
 
-            // Pages are the folder's jpg files in the order Directory.GetFiles returns them. i is
-            // the current page and is reset to 0 by Neu2_Click before this runs.
-            bilder = Directory.GetFiles(buch, "*.jpg");
+            // Pages are the folder's jpg files in name order, as NTFS returns them. i is the
+            // current page and is reset to 0 by Neu2_Click before this runs.
+            bilder = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             pictureBox1.ImageLocation = bilder[i];
 
             // The picture book's sound file is the page image path with "JPG" and then "jpg"
@@ -1214,7 +1214,7 @@ namespace Dalrono
                 string[] picture;
 
                 if (Directory.Exists(dir.FullName))
-                    picture = Directory.GetFiles(dir.FullName, "*.jpg");
+                    picture = Directory.GetFiles(dir.FullName, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
                 else
                     picture = new string[0];
 
@@ -1275,7 +1275,7 @@ namespace Dalrono
             
             string[] picture;
             if (Directory.Exists(bild))
-                picture = Directory.GetFiles(bild, "*.jpg");
+                picture = Directory.GetFiles(bild, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             else
                 picture = new string[0];
 
@@ -1322,7 +1322,7 @@ namespace Dalrono
                 weiter.Text = "Nächste Seite";
             }
 
-            bilder = Directory.GetFiles(bild, "*.jpg");
+            bilder = Directory.GetFiles(bild, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             pictureBox1.ImageLocation = bilder[i];
 
         }
@@ -2682,7 +2682,6 @@ namespace Dalrono
             // Anzeigebereich
             // 
             this.Anzeigebereich.AutoScroll = true;
-            this.Anzeigebereich.AutoScrollMargin = new System.Drawing.Size(15, 15);
             this.Anzeigebereich.BackColor = System.Drawing.SystemColors.MenuHighlight;
             this.Anzeigebereich.Location = new System.Drawing.Point(40, 168);
             this.Anzeigebereich.Margin = new System.Windows.Forms.Padding(0);

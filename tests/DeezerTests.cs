@@ -9,7 +9,7 @@ using Einstellung = Dalrono.Properties.Settings;
 namespace HauptTests
 {
     /// <summary>
-    /// Deezer und News gegen den Webdienst aus stubs/, erreicht wie im Betrieb über den Proxy.
+    /// Deezer and News against the Webdienst from stubs/, reached through the proxy as in use.
     /// </summary>
     public class DeezerTests : Hilfe
     {
@@ -32,8 +32,8 @@ namespace HauptTests
         {
             if (haupt != null)
             {
-                // Die Prüf-Threads melden sich noch beim Fenster; deezerlab ist statisch und
-                // überlebt das Fenster.
+                // The check threads still report to the window; deezerlab is static and outlives
+                // the window.
                 Warten(() => !Feld<Thread>("onlinetest").IsAlive);
                 Pumpen(300);
                 Feld<Label>("deezerlab").Parent = null;
@@ -85,6 +85,7 @@ namespace HauptTests
             string[] lieder = { "Sonnenschein", "Am Badesee", "Eis am Stiel" };
             Assert.Contains(Titel.Text, lieder);
             Assert.NotNull(Bereich.Controls.OfType<PictureBox>().Single().Image);
+            UnterDemCover(Titel);
             Assert.Contains(Knöpfe(Bereich), k => k.Text == "Zurück");
             string vorher = Titel.Text;
             Drücken(Bereich, "Weiter");
@@ -99,6 +100,7 @@ namespace HauptTests
             Taste(Keys.F5);
             Assert.Equal(4, Feld<ListBox>("listBox1").Items.Count);
             Assert.Equal("Schneeflocken", Titel.Text);
+            UnterDemCover(Titel);
             Assert.Equal(3000, Uhr.Interval);
             Assert.True(Uhr.Enabled);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,13 +14,25 @@ namespace HauptTests
     public class HauptTests : Hilfe
     {
         [Fact]
-        public void Start_zeigt_Werkzeugleiste_und_Fehlermeldung()
+        public void Start_zeigt_Werkzeugleiste_über_den_Bildschirm_und_Fehlermeldung()
         {
             Einstellung.Default.schließen = true;
-            Starten("haupt");
-            Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos" }, Knöpfe(Leiste).Take(6).Select(b => b.Text));
+            string[] felder = null;
+            int breite = 0;
+            var uhr = new Timer { Interval = 300 };
+            uhr.Tick += (s, e) =>
+            {
+                uhr.Stop();
+                haupt = Application.OpenForms.OfType<Haupt>().Single();
+                felder = Knöpfe(Leiste).Where(b => b.Bottom <= Leiste.Height).Select(b => b.Text).ToArray();
+                breite = Leiste.Width;
+                haupt.Close();
+            };
+            uhr.Start();
+            typeof(Haupt).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+            Assert.Equal(Screen.PrimaryScreen.Bounds.Width, breite);
+            Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos", "", "" }, felder);
             Assert.Empty(Knöpfe(Bereich));
-            haupt.Dispose();
 
             string meldung = "Die Datei fehlt: C:\\Musik";
             Starten(meldung);
@@ -33,7 +46,7 @@ namespace HauptTests
         [Fact]
         public void Musikordner_spielt_als_Wiedergabeliste()
         {
-            Anlegen("Musik/Album", "a.mp3", "b.mp3", "cover.jpg");
+            Anlegen("Musik/Album", "Kapitel1.mp3", "Kapitel2.mp3", "Kapitel3.mp3", "cover.jpg");
             Anlegen("Musik/Leer", "text.txt");
             Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
             Starten("musik");
@@ -43,14 +56,37 @@ namespace HauptTests
 
             Klicken(album);
             Assert.Equal(WMPLib.WMPPlayState.wmppsPlaying, Spieler.playState);
-            Assert.Equal("a", Spieler.currentPlaylist.get_Item(0).name);
-            Assert.Equal("b", Spieler.currentPlaylist.get_Item(1).name);
-            Assert.Equal("a", haupt.titel.Text);
+            Assert.Equal(new[] { "Kapitel1", "Kapitel2", "Kapitel3" }, Enumerable.Range(0, 3).Select(n => Spieler.currentPlaylist.get_Item(n).name));
+            Assert.Equal("Kapitel1", haupt.titel.Text);
             Assert.NotNull(Bereich.Controls.OfType<PictureBox>().Single().Image);
+            UnterDemCover(haupt.titel);
             Drücken(Bereich, "Weiter");
-            Assert.Equal("b", haupt.titel.Text);
+            Assert.Equal("Kapitel2", haupt.titel.Text);
             Drücken(Bereich, "Zurück");
-            Assert.Equal("a", haupt.titel.Text);
+            Assert.Equal("Kapitel1", haupt.titel.Text);
+        }
+
+        [Fact]
+        public void Musikordner_ohne_Musik_meldet_es_und_öffnet_den_Spieler()
+        {
+            Anlegen("Musik/Leer", "text.txt");
+            Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
+            Starten("musik");
+            bool gemeldet = false;
+            var uhr = new Timer { Interval = 200 };
+            uhr.Tick += (s, e) =>
+            {
+                Form fenster = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != haupt && f.Visible);
+                if (fenster == null) return;
+                uhr.Stop();
+                gemeldet = true;
+                fenster.Close();
+            };
+            uhr.Start();
+            Klicken(Knöpfe(Bereich).Single());
+            Assert.True(gemeldet);
+            Assert.Equal("", haupt.titel.Text);
+            Assert.Contains(Knöpfe(Bereich), b => b.Text == "Weiter");
         }
 
         [Fact]
@@ -79,8 +115,8 @@ namespace HauptTests
         [Fact]
         public void Bilderbuch_blättert_mit_Ton_und_endet_in_der_Liste()
         {
-            string buch = Anlegen("Bücher/Raupe", "Seite1.jpg", "Seite2.jpg");
-            string[] seiten = Directory.GetFiles(buch, "*.jpg");
+            string buch = Anlegen("Bücher/Raupe", "Seite1.jpg", "Seite2.jpg", "Seite3.jpg");
+            string[] seiten = { Path.Combine(buch, "Seite1.jpg"), Path.Combine(buch, "Seite2.jpg"), Path.Combine(buch, "Seite3.jpg") };
             Einstellung.Default.buchpfad = Path.Combine(ordner, "Bücher");
             Starten("buch");
             Klicken(Knöpfe(Bereich).Single());
@@ -94,8 +130,7 @@ namespace HauptTests
             Assert.Equal(seiten[1].Replace(".jpg", ".wav"), Feld<string>("musikpfad"));
             Drücken(Bereich, "zurück");
             Assert.Equal(seiten[0], seite.ImageLocation);
-            Drücken(Bereich, "Nächste Seite");
-            Drücken(Bereich, "Nächste Seite");
+            for (int n = 0; n < 3; n++) Drücken(Bereich, "Nächste Seite");
             Assert.Equal(buch, Knöpfe(Bereich).Single().Tag);
         }
 
@@ -114,8 +149,8 @@ namespace HauptTests
         [Fact]
         public void Bilder_blättern_und_enden_in_der_Liste()
         {
-            string ordnerbilder = Anlegen("Bilder/Urlaub", "1.jpg", "2.jpg");
-            string[] bilder = Directory.GetFiles(ordnerbilder, "*.jpg");
+            string ordnerbilder = Anlegen("Bilder/Urlaub", "Bild1.jpg", "Bild2.jpg", "Bild3.jpg");
+            string[] bilder = { Path.Combine(ordnerbilder, "Bild1.jpg"), Path.Combine(ordnerbilder, "Bild2.jpg"), Path.Combine(ordnerbilder, "Bild3.jpg") };
             Einstellung.Default.bildpfad = Path.Combine(ordner, "Bilder");
             Starten("bild");
             Klicken(Knöpfe(Bereich).Single());
@@ -123,8 +158,10 @@ namespace HauptTests
             Assert.Equal(bilder[0], bild.ImageLocation);
             Drücken(Bereich, "Nächste Seite");
             Assert.Equal(bilder[1], bild.ImageLocation);
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(bilder[2], bild.ImageLocation);
             Drücken(Bereich, "zurück");
-            Assert.Equal(bilder[0], bild.ImageLocation);
+            Assert.Equal(bilder[1], bild.ImageLocation);
             Drücken(Bereich, "Nächste Seite");
             Drücken(Bereich, "Nächste Seite");
             Assert.Equal(ordnerbilder, Knöpfe(Bereich).Single().Tag);
@@ -153,17 +190,20 @@ namespace HauptTests
         [Fact]
         public void Mehr_Kacheln_als_ein_Bildschirm_blättern_zeilenweise()
         {
-            Einstellung.Default.breit = 2;
-            Einstellung.Default.hoch = 2;
-            for (int n = 0; n < 6; n++) Anlegen("Bilder/Ordner" + n);
+            for (int n = 0; n < 25; n++) Anlegen("Bilder/Ordner" + n);
             Einstellung.Default.bildpfad = Path.Combine(ordner, "Bilder");
             Starten("bild");
-            Assert.Equal(0, Bereich.VerticalScroll.Value);
+            foreach (string text in new[] { "Nach oben", "Nach unten" })
+            {
+                Button feld = Knöpfe(Leiste).First(b => b.Text == text);
+                Assert.True(feld.Right <= Leiste.Width && feld.Bottom <= Leiste.Height, text + " liegt außerhalb");
+            }
+            Button letzte = Knöpfe(Bereich).Last();
+            Assert.True(letzte.Bottom > Bereich.ClientSize.Height);
+            int zeile = Bereich.Height / 3;
             Drücken(Leiste, "Nach unten");
-            Assert.Equal(Bereich.Height, Bereich.VerticalScroll.Value);
-            Drücken(Leiste, "Nach unten");
-            Drücken(Leiste, "Nach oben");
-            Assert.Equal(Bereich.Height, Bereich.VerticalScroll.Value);
+            Assert.Equal(zeile, Bereich.VerticalScroll.Value);
+            Assert.InRange(letzte.Bottom, 0, Bereich.ClientSize.Height);
             Drücken(Leiste, "Nach oben");
             Assert.Equal(0, Bereich.VerticalScroll.Value);
         }
@@ -218,17 +258,23 @@ namespace HauptTests
             Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
             Starten("musik");
             Klicken(Knöpfe(Bereich).Single());
-            Drücken(Bereich, "lauter");
-            Drücken(Bereich, "leiser");
+            string fenster = Zeiger(haupt.Handle);
+            Assert.Equal(Enumerable.Repeat("SendMessageW(" + fenster + ", 0x319, " + fenster + ", 0xA0000)", 4), User32Aufrufe(() => Drücken(Bereich, "lauter")));
+            Assert.Equal(Enumerable.Repeat("SendMessageW(" + fenster + ", 0x319, " + fenster + ", 0x90000)", 4), User32Aufrufe(() => Drücken(Bereich, "leiser")));
         }
 
         [Fact]
         public void Tobiifeld_holt_die_Anwendung_nach_vorn()
         {
             Einstellung.Default.tobii = true;
-            Einstellung.Default.anwendung = "gibtesnicht";
-            Starten("haupt");
-            Drücken(Leiste, "Tobii");
+            Einstellung.Default.anwendung = "sleep";
+            using (Process anwendung = Process.Start("sleep", "30"))
+            {
+                Starten("haupt");
+                string fenster = Zeiger(anwendung.MainWindowHandle);
+                Assert.Equal(new[] { "ShowWindow(" + fenster + ", 9)", "SetForegroundWindow(" + fenster + ")" }, User32Aufrufe(() => Drücken(Leiste, "Tobii")));
+                anwendung.Kill();
+            }
         }
 
         [Fact]
@@ -240,7 +286,7 @@ namespace HauptTests
             Assert.Equal(InteractionMode.Interactive, TecClient.InteractionMode);
             Drücken(Leiste, "Pause");
             Assert.Equal(InteractionMode.NotInteractive, TecClient.InteractionMode);
-            Assert.True(Knöpfe(Leiste).Single(b => b.Text == "Pause").GetInteractionRegion().AlwaysInteractive);
+            Assert.True(Knöpfe(Leiste).First(b => b.Text == "Pause").GetInteractionRegion().AlwaysInteractive);
             Drücken(Leiste, "Pause");
             Assert.Equal(InteractionMode.Interactive, TecClient.InteractionMode);
         }

@@ -15,8 +15,8 @@ using Xunit;
 namespace HauptTests
 {
     /// <summary>
-    /// Startet Haupt wie Main, drückt Felder und liest den Zustand des Fensters. Die Einstellungen
-    /// liegen in einem eigenen Ordner und beginnen in jedem Test bei ihren Vorgaben.
+    /// Starts Haupt as Main does, presses fields and reads the window's state. The settings live
+    /// in a folder of their own and start from their defaults in every test.
     /// </summary>
     public abstract class Hilfe : IDisposable
     {
@@ -96,8 +96,8 @@ namespace HauptTests
         }
 
         /// <summary>
-        /// Drückt das Feld und lässt die Nachrichten laufen, bis ein Bild, das PictureBox im
-        /// Hintergrund lädt, fertig ist (Mono lädt ImageLocation nie zwei Mal zugleich).
+        /// Presses the field and runs the message loop until a picture that PictureBox loads in
+        /// the background is done (Mono never loads ImageLocation twice at once).
         /// </summary>
         protected static void Klicken(Button knopf)
         {
@@ -105,12 +105,40 @@ namespace HauptTests
             Pumpen(100);
         }
 
+        /// <summary>
+        /// The playing title lies under the cover, within the tile area's visible height.
+        /// </summary>
+        protected void UnterDemCover(Label titel)
+        {
+            PictureBox cover = Bereich.Controls.OfType<PictureBox>().Single();
+            Assert.InRange(titel.Left, cover.Left, cover.Right);
+            Assert.InRange(titel.Top, cover.Bottom, Bereich.ClientSize.Height);
+            Assert.InRange(titel.Bottom, cover.Bottom, Bereich.ClientSize.Height);
+        }
+
+        /// <summary>The calls that the user32 stand-in is given while aktion runs.</summary>
+        protected string[] User32Aufrufe(Action aktion)
+        {
+            string datei = Path.Combine(ordner, "user32.log");
+            File.Delete(datei);
+            Environment.SetEnvironmentVariable("USER32_LOG", datei);
+            try { aktion(); }
+            finally { Environment.SetEnvironmentVariable("USER32_LOG", null); }
+            return File.Exists(datei) ? File.ReadAllLines(datei) : new string[0];
+        }
+
+        /// <summary>A handle as the stand-in prints it (C's %p).</summary>
+        protected static string Zeiger(IntPtr h)
+        {
+            return h == IntPtr.Zero ? "(nil)" : "0x" + h.ToString("x");
+        }
+
         protected void Taste(Keys taste)
         {
             typeof(Haupt).GetMethod("Haupt_KeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(haupt, new object[] { haupt, new KeyEventArgs(taste) });
         }
 
-        /// <summary>Legt einen Ordner mit den genannten Dateien an; .jpg-Dateien sind echte Bilder.</summary>
+        /// <summary>Creates a folder with the named files; .jpg files are real pictures.</summary>
         protected string Anlegen(string pfad, params string[] dateien)
         {
             string ziel = Path.Combine(ordner, pfad);
