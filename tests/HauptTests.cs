@@ -31,7 +31,7 @@ namespace HauptTests
             uhr.Start();
             typeof(Haupt).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
             Assert.Equal(Screen.PrimaryScreen.Bounds.Width, breite);
-            Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos", "", "" }, felder);
+            Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos", "" }, felder);
             Assert.Empty(Knöpfe(Bereich));
 
             string meldung = "Die Datei fehlt: C:\\Musik";
