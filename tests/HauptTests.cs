@@ -19,16 +19,12 @@ namespace HauptTests
             Einstellung.Default.schließen = true;
             string[] felder = null;
             int breite = 0;
-            var uhr = new Timer { Interval = 300 };
-            uhr.Tick += (s, e) =>
+            Sobald(() => Application.OpenForms.OfType<Haupt>().SingleOrDefault(), fenster =>
             {
-                uhr.Stop();
-                haupt = Application.OpenForms.OfType<Haupt>().Single();
+                haupt = fenster;
                 felder = Knöpfe(Leiste).Where(b => b.Bottom <= Leiste.Height).Select(b => b.Text).ToArray();
                 breite = Leiste.Width;
-                haupt.Close();
-            };
-            uhr.Start();
+            });
             typeof(Haupt).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
             Assert.Equal(Screen.PrimaryScreen.Bounds.Width, breite);
             Assert.Equal(new[] { "Schließen", "", "Musik", "Bücher", "Bilder", "Videos", "" }, felder);
@@ -73,16 +69,7 @@ namespace HauptTests
             Einstellung.Default.musikpfad = Path.Combine(ordner, "Musik");
             Starten("musik");
             bool gemeldet = false;
-            var uhr = new Timer { Interval = 200 };
-            uhr.Tick += (s, e) =>
-            {
-                Form fenster = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != haupt && f.Visible);
-                if (fenster == null) return;
-                uhr.Stop();
-                gemeldet = true;
-                fenster.Close();
-            };
-            uhr.Start();
+            Sobald(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != haupt && f.Visible), fenster => gemeldet = true);
             Klicken(Knöpfe(Bereich).Single());
             Assert.True(gemeldet);
             Assert.Equal("", haupt.titel.Text);
@@ -229,17 +216,11 @@ namespace HauptTests
         public void Tasten_F1_übernimmt_gespeicherte_Einstellungen_und_F4_schließt()
         {
             Starten("haupt");
-            var uhr = new Timer { Interval = 200 };
-            uhr.Tick += (s, e) =>
+            Sobald(() => Application.OpenForms.OfType<Einstellungen>().FirstOrDefault(), fenster =>
             {
-                Einstellungen fenster = Application.OpenForms.OfType<Einstellungen>().FirstOrDefault();
-                if (fenster == null) return;
-                uhr.Stop();
                 var grid = fenster.Controls.OfType<PropertyGrid>().Single();
                 ((Einstellung)grid.SelectedObject).breit = 3;
-                fenster.Close();
-            };
-            uhr.Start();
+            });
             Taste(Keys.F1);
             Assert.Equal(Leiste.Width / 3 - 10, Knöpfe(Leiste).First().Width);
             Einstellung.Default.Reload();

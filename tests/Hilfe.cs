@@ -106,6 +106,24 @@ namespace HauptTests
         }
 
         /// <summary>
+        /// Once finden returns a window, runs tun on it and closes it. A timer polls, so the
+        /// window may be a modal one that the next call opens.
+        /// </summary>
+        protected static void Sobald<T>(Func<T> finden, Action<T> tun) where T : Form
+        {
+            var uhr = new System.Windows.Forms.Timer { Interval = 200 };
+            uhr.Tick += (s, e) =>
+            {
+                T fenster = finden();
+                if (fenster == null) return;
+                uhr.Stop();
+                tun(fenster);
+                fenster.Close();
+            };
+            uhr.Start();
+        }
+
+        /// <summary>
         /// The playing title lies under the cover, within the tile area's visible height.
         /// </summary>
         protected void UnterDemCover(Label titel)
