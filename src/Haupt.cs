@@ -403,7 +403,7 @@ namespace Dalrono
             }
             catch
             {
-                while (dplayer.IsPlaying == false)
+                if (dplayer.IsPlaying == false)
                 {
                     dplayer.Play();
                 }
@@ -587,7 +587,9 @@ namespace Dalrono
                     }
                     catch
                     {
-                        Deezerplay(null, null);
+                        // The title is not there yet: play once more; the player's next track
+                        // event sets it.
+                        dplayer.Play();
                     }
                 }
 
@@ -752,7 +754,7 @@ namespace Dalrono
                 
                 Thread.Sleep(1000);
                 
-                deezerlab.Text = dplayer.CurrentSong.Title;
+                deezerlab.Text = dplayer.CurrentSong?.Title;
             }
             else
             {
@@ -796,7 +798,7 @@ namespace Dalrono
             {
                 player.Next();
                 Thread.Sleep(1000);
-                deezerlab.Text = player.CurrentSong.Title;
+                deezerlab.Text = player.CurrentSong?.Title;
             }
         }
 
@@ -859,7 +861,8 @@ namespace Dalrono
             musikpfad = buch;
 
             // The playlist is rebuilt only when a different folder is chosen. Choosing the same
-            // folder again just continues playback.
+            // folder again just continues playback; an audiobook then reads back the position
+            // that Neu2_Click has just saved, so it is saved again when it is left.
             if (aktuell != buch)
             {
                 axWindowsMediaPlayer1.Ctlcontrols.stop();
@@ -910,6 +913,11 @@ namespace Dalrono
                     }
 
                 }
+            }
+            else if (buch.Contains("hörbuch") || buch.Contains("Hörbuch"))
+            {
+                Hörbuchread(musikpfad);
+                hörbuch = true;
             }
             
                 axWindowsMediaPlayer1.Ctlcontrols.play();
@@ -1192,6 +1200,14 @@ namespace Dalrono
             // Pages are the folder's jpg files in name order, as NTFS returns them. i is the
             // current page and is reset to 0 by Neu2_Click before this runs.
             bilder = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
+            // A folder without pages opens empty and without sound; the next field leads back to
+            // the list.
+            if (bilder.Count() == 0)
+            {
+                pictureBox1.Image = null;
+                musikpfad = "";
+                return;
+            }
             pictureBox1.ImageLocation = bilder[i];
 
             // The picture book's sound file is the page image path with "JPG" and then "jpg"
@@ -1323,6 +1339,12 @@ namespace Dalrono
             }
 
             bilder = Directory.GetFiles(bild, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
+            // A folder without pictures opens empty; the next field leads back to the list.
+            if (bilder.Count() == 0)
+            {
+                pictureBox1.Image = null;
+                return;
+            }
             pictureBox1.ImageLocation = bilder[i];
 
         }
@@ -1393,6 +1415,7 @@ namespace Dalrono
         private void News()
         {
             Anzeigebereich.BackColor = Properties.Settings.Default.newsback;
+            indexes = 0;
 
             if (Properties.Settings.Default.Logo == true)
             {
@@ -1555,9 +1578,12 @@ namespace Dalrono
         {
             
             // SoundPlayer plays wav files. musikpfad must hold the page's sound path set by
-            // Buchplay or paging.
-            sp.SoundLocation=musikpfad;
-            sp.Play();
+            // Buchplay or paging; a page without its wav file stays silent.
+            if (File.Exists(musikpfad))
+            {
+                sp.SoundLocation=musikpfad;
+                sp.Play();
+            }
         }
 
         private void Leiser_Click(object sender, EventArgs e)

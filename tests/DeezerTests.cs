@@ -93,6 +93,34 @@ namespace HauptTests
             Assert.NotEqual(vorher, Titel.Text);
         }
 
+        /// <summary>The player reaches its tracks through a proxy that does not answer.</summary>
+        private void PlayerOhneVerbindung()
+        {
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", FreierPort());
+        }
+
+        [Fact]
+        public void Album_ohne_Titel_vom_Player_öffnet_und_geht_weiter()
+        {
+            Starten("deezer");
+            PlayerOhneVerbindung();
+            Klicken(Knöpfe(Bereich)[0]);
+            Drücken(Bereich, "Weiter");
+            Assert.Contains(Knöpfe(Bereich), k => k.Text == "Zurück");
+        }
+
+        [Fact]
+        public void Flow_ohne_Titel_vom_Player_öffnet_und_geht_zurück()
+        {
+            Einstellung.Default.deezerapi = "http://127.0.0.1:" + port;
+            PlayerOhneVerbindung();
+            Starten("haupt");
+            Taste(Keys.F5);
+            Assert.Equal(4, Feld<ListBox>("listBox1").Items.Count);
+            Drücken(Bereich, "Zurück");
+            Assert.Contains(Knöpfe(Bereich), k => k.Text == "Weiter");
+        }
+
         [Fact]
         public void Flow_spielt_Titel_für_Titel_und_geht_von_selbst_weiter()
         {

@@ -97,6 +97,20 @@ namespace HauptTests
             xml.LoadXml(File.ReadAllText(buch + "\\hörbuch.xml"));
             Assert.Equal("2", xml.SelectSingleNode("Files/titel").InnerText);
             Assert.InRange(Convert.ToDouble(xml.SelectSingleNode("Files/zeit").InnerText), 7, 15);
+
+            // Chosen again, also straight from the list, it resumes and is saved again.
+            Drücken(Leiste, "Musik");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Leiste, "zurück");
+            Klicken(Knöpfe(Bereich).Single());
+            Assert.Equal("3", haupt.titel.Text);
+            Drücken(Bereich, "Zurück");
+            Spieler.Ctlcontrols.currentPosition = 20;
+            Drücken(Leiste, "zurück");
+            Drücken(Leiste, "zurück");
+            xml.LoadXml(File.ReadAllText(buch + "\\hörbuch.xml"));
+            Assert.Equal("1", xml.SelectSingleNode("Files/titel").InnerText);
+            Assert.InRange(Convert.ToDouble(xml.SelectSingleNode("Files/zeit").InnerText), 20, 28);
         }
 
         [Fact]
@@ -119,6 +133,45 @@ namespace HauptTests
             Assert.Equal(seiten[0], seite.ImageLocation);
             for (int n = 0; n < 3; n++) Drücken(Bereich, "Nächste Seite");
             Assert.Equal(buch, Knöpfe(Bereich).Single().Tag);
+        }
+
+        [Fact]
+        public void Bilderbuch_mit_autoton_blättert_auch_zu_Seiten_ohne_Ton()
+        {
+            string buch = Anlegen("Bücher/Raupe", "Seite1.jpg", "Seite2.jpg");
+            Einstellung.Default.buchpfad = Path.Combine(ordner, "Bücher");
+            Einstellung.Default.autoton = true;
+            Starten("buch");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal(Path.Combine(buch, "Seite2.jpg"), Feld<PictureBox>("pictureBox1").ImageLocation);
+            Assert.Contains(Knöpfe(Bereich), b => b.Text == "Nächste Seite");
+            // The missing sound is not handed to SoundPlayer, which would throw on loading it.
+            Assert.Equal("", Feld<System.Media.SoundPlayer>("sp").SoundLocation);
+        }
+
+        [Fact]
+        public void Bilderbuch_und_Bilder_ohne_jpg_öffnen_leer_und_führen_zur_Liste()
+        {
+            string leer = Anlegen("Bücher/Leer", "text.txt");
+            Anlegen("Bücher/Raupe", "Seite1.jpg");
+            Anlegen("Bilder/Leer", "text.txt");
+            Einstellung.Default.buchpfad = Path.Combine(ordner, "Bücher");
+            Einstellung.Default.bildpfad = Path.Combine(ordner, "Bilder");
+            Starten("buch");
+            Klicken(Knöpfe(Bereich).Single(b => b.Text == ""));
+            Drücken(Leiste, "zurück");
+            Klicken(Knöpfe(Bereich).Single(b => b.Text == "Leer"));
+            Assert.Null(Feld<PictureBox>("pictureBox1").Image);
+            Drücken(Bereich, "Ton wiedergeben");
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Contains(Knöpfe(Bereich), b => (string)b.Tag == leer);
+
+            Drücken(Leiste, "zurück");
+            Drücken(Leiste, "Bilder");
+            Klicken(Knöpfe(Bereich).Single());
+            Drücken(Bereich, "Nächste Seite");
+            Assert.Equal("Leer", Knöpfe(Bereich).Single().Text);
         }
 
         [Fact]
