@@ -2527,8 +2527,6 @@ namespace Dalrono
             }
         }
 
-        private delegate void StringParameterDelegate();
-
         /// <summary>
         /// BeginInvoke queues the call without making the background thread wait for the UI thread.
         /// The Deezer field is found by the Name "Deezer" given in Deezerfeld.
@@ -2537,7 +2535,7 @@ namespace Dalrono
         {
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new StringParameterDelegate(Deezerändern));
+                this.BeginInvoke(new MethodInvoker(Deezerändern));
             }
             else
             {
