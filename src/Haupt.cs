@@ -194,7 +194,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.deezerfeld
                 };
 
-                neu3.Click += Neu2_Click;
+                neu3.Click += Kachel_Click;
                 indexes++;
             }
 
@@ -226,7 +226,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.deezerfeld
                 };
                    
-                neu.Click += Neu2_Click;
+                neu.Click += Kachel_Click;
                    
                 indexes++;
             }
@@ -259,7 +259,7 @@ namespace Dalrono
                         BackColor = Properties.Settings.Default.deezerfeld
                     };
 
-                    neu1.Click += Neu2_Click;
+                    neu1.Click += Kachel_Click;
 
                     neu1.BackgroundImage = GetImageFromURL(coverklein1.InnerText);
                     indexes++;
@@ -834,7 +834,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.musikfeld
                 };
                 
-                buch.Click += Neu2_Click;
+                buch.Click += Kachel_Click;
 
                 if (picture.Count() != 0)
                 {
@@ -862,7 +862,7 @@ namespace Dalrono
 
             // The playlist is rebuilt only when a different folder is chosen. Choosing the same
             // folder again just continues playback; an audiobook then reads back the position
-            // that Neu2_Click has just saved, so it is saved again when it is left.
+            // that Kachel_Click has just saved, so it is saved again when it is left.
             if (aktuell != buch)
             {
                 axWindowsMediaPlayer1.Ctlcontrols.stop();
@@ -1082,7 +1082,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.buchfeld
                 };
                 
-                buch.Click += Neu2_Click;
+                buch.Click += Kachel_Click;
 
                 if (picture.Count() != 0)
                 {
@@ -1198,7 +1198,7 @@ namespace Dalrono
             }
 
             // Pages are the folder's jpg files in name order, as NTFS returns them. i is the
-            // current page and is reset to 0 by Neu2_Click before this runs.
+            // current page and is reset to 0 by Kachel_Click before this runs.
             bilder = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             // A folder without pages opens empty and without sound; the next field leads back to
             // the list.
@@ -1245,7 +1245,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.bildfeld
                 };
                 
-                bild.Click += Neu2_Click;
+                bild.Click += Kachel_Click;
 
                 if (picture.Count() != 0)
                 {
@@ -1374,7 +1374,7 @@ namespace Dalrono
                     FlatStyle = FlatStyle.Flat,
                     BackColor = Properties.Settings.Default.videofeld
                 };
-                bild.Click += Neu2_Click;
+                bild.Click += Kachel_Click;
                 string extension = d.Extension;
 
                 // A video's tile image is a jpg with the same name, so "clip.mp4" uses "clip.jpg".
@@ -1471,7 +1471,7 @@ namespace Dalrono
                         news.Text = title.InnerText;
 
                     }
-                    news.Click += Neu2_Click;
+                    news.Click += Kachel_Click;
                     indexes++;
                 }
             }
@@ -1503,7 +1503,7 @@ namespace Dalrono
                         BackColor = Properties.Settings.Default.newsfeld,
                         Text = title.InnerText
                     };
-                    news.Click += Neu2_Click;
+                    news.Click += Kachel_Click;
                     indexes++;
 
                 }
@@ -1534,7 +1534,7 @@ namespace Dalrono
                         BackColor = Properties.Settings.Default.newsfeld,
                         Text = title.InnerText
                     };
-                    news.Click += Neu2_Click;
+                    news.Click += Kachel_Click;
                     indexes++;
 
                 }
@@ -1565,7 +1565,7 @@ namespace Dalrono
                         BackColor = Properties.Settings.Default.newsfeld,
                         Text = title.InnerText
                     };
-                    news.Click += Neu2_Click;
+                    news.Click += Kachel_Click;
                     indexes++;
 
                 }
@@ -1721,7 +1721,7 @@ namespace Dalrono
         /// save must stay ahead of the reset. Top-down flow makes the player views build in
         /// columns.
         /// </summary>
-        private void Neu2_Click(object sender, EventArgs e)
+        private void Kachel_Click(object sender, EventArgs e)
         {
             Anzeigebereich.Controls.Clear();
             leisteoben.Controls.Clear();
@@ -2085,7 +2085,7 @@ namespace Dalrono
             {
                 neu.Text = "Nach unten";
             }
-            neu.Click += Weiter_Click2;
+            neu.Click += Nächste_Click;
         }
 
         private void VorherigeSeite()
@@ -2303,7 +2303,7 @@ namespace Dalrono
             ScrollUp(Anzeigebereich, true);
         }
 
-        private void Weiter_Click2(object sender, EventArgs e)
+        private void Nächste_Click(object sender, EventArgs e)
         {
             ScrollDown(Anzeigebereich, true);
         }
