@@ -198,7 +198,6 @@ namespace Dalrono
                 indexes++;
             }
 
-            WebClient webClient = new WebClient();
             // The request returns at most 100 albums.
             string pfad = Properties.Settings.Default.deezerapi + "/user/"+Properties.Settings.Default.deezerpfad+"/albums?output=xml&access_token="+Properties.Settings.Default.token+"&limit=100";
             
@@ -233,10 +232,8 @@ namespace Dalrono
 
             if (Properties.Settings.Default.deezerempf == true)
             {
-                WebClient webClient1 = new WebClient();
                 string pfad1 = Properties.Settings.Default.deezerapi + "/user/" + Properties.Settings.Default.deezerpfad + "/recommendations/albums?output=xml&limit=10&access_token=" + Properties.Settings.Default.token;
 
-                XmlDocument xmlDocc = new XmlDocument();
                 xmlDoc.Load(pfad1);
 
                 foreach (XmlNode node1 in xmlDoc.SelectNodes("//root/data/album"))
@@ -346,7 +343,6 @@ namespace Dalrono
             connect.SetAccessToken(Properties.Settings.Default.token);
             connect.ConnectOfflineMode();
 
-            WebClient webClient = new WebClient();
             string pfad = Properties.Settings.Default.deezerapi + "/user/" + Properties.Settings.Default.deezerpfad + "/flow?output=xml&access_token=" + Properties.Settings.Default.token;
 
             XmlDocument xmlDoc = new XmlDocument();
@@ -463,8 +459,6 @@ namespace Dalrono
                     lauter1.Text = "lauter";
                 }
             }
-
-            string coververzeichnis1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/ObdatixDeezer/album/";
 
             var pb = new PictureBox
             {
@@ -1773,20 +1767,20 @@ namespace Dalrono
         private  void Deezervergleich()
         {
 
-            string coververzeichnis1 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/ObdatixDeezer";
-            if (!Directory.Exists(coververzeichnis1))
+            string coververzeichnis = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/ObdatixDeezer";
+            if (!Directory.Exists(coververzeichnis))
             {
-                Directory.CreateDirectory(coververzeichnis1);
+                Directory.CreateDirectory(coververzeichnis);
             }
             WebClient webClient = new WebClient();
 
             string pfad = Properties.Settings.Default.deezerapi + "/user/"+Properties.Settings.Default.deezerpfad+"/albums?output=xml";
-            webClient.DownloadFile(pfad, coververzeichnis1+"/deezeralben.xml");
+            webClient.DownloadFile(pfad, coververzeichnis+"/deezeralben.xml");
             XmlDocument xmlDoc = new XmlDocument();
-            xmlDoc.Load(coververzeichnis1 + "/deezeralben.xml");
+            xmlDoc.Load(coververzeichnis + "/deezeralben.xml");
             XmlNode node = xmlDoc.SelectSingleNode("//root/checksum");
 
-            if (node.InnerText.ToString()!=Dalrono.Properties.Settings.Default.deezercheck)
+            if (node.InnerText!=Dalrono.Properties.Settings.Default.deezercheck)
             {
                 Fehler b = new Fehler("Die Deezer-Datenbank muss geupdatet werden. Sobald dieses Fenster geschlossen wird, beginnt automatisch das Update. XML= " + node.InnerText + " Settings= " + Dalrono.Properties.Settings.Default.deezercheck);
                 b.ShowDialog();
