@@ -179,7 +179,7 @@ namespace Dalrono
             
             if (Properties.Settings.Default.deezerflow == true)
             {
-                 Button neu3 = new Button
+                 Button flow = new Button
                 {
                     Parent = Anzeigebereich,
                     Width = ((Anzeigebereich.Width-15) / (Convert.ToInt32(Properties.Settings.Default.breit)))-(A*2),
@@ -194,7 +194,7 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.deezerfeld
                 };
 
-                neu3.Click += Kachel_Click;
+                flow.Click += Kachel_Click;
                 indexes++;
             }
 
@@ -236,13 +236,13 @@ namespace Dalrono
 
                 xmlDoc.Load(pfad1);
 
-                foreach (XmlNode node1 in xmlDoc.SelectNodes("//root/data/album"))
+                foreach (XmlNode node in xmlDoc.SelectNodes("//root/data/album"))
                 {
-                    XmlNode albumid1 = node1.SelectSingleNode("id");
-                    XmlNode coverklein1 = node1.SelectSingleNode("cover_small");
+                    XmlNode albumid = node.SelectSingleNode("id");
+                    XmlNode coverklein = node.SelectSingleNode("cover_small");
                    
 
-                    Button neu1 = new Button
+                    Button empfehlung = new Button
                     {
                         Parent = Anzeigebereich,
                         Width = ((Anzeigebereich.Width-15) / (Convert.ToInt32(Properties.Settings.Default.breit)))-(A * 2),
@@ -251,14 +251,14 @@ namespace Dalrono
                         TabStop = true,
                         TabIndex = indexes,
                         BackgroundImageLayout = ImageLayout.Zoom,
-                        Tag = albumid1.InnerText,
+                        Tag = albumid.InnerText,
                         FlatStyle = FlatStyle.Flat,
                         BackColor = Properties.Settings.Default.deezerfeld
                     };
 
-                    neu1.Click += Kachel_Click;
+                    empfehlung.Click += Kachel_Click;
 
-                    neu1.BackgroundImage = GetImageFromURL(coverklein1.InnerText);
+                    empfehlung.BackgroundImage = GetImageFromURL(coverklein.InnerText);
                     indexes++;
                 }
             }
@@ -408,7 +408,7 @@ namespace Dalrono
             // In the top-down flow, the back and louder buttons fill the first column. The cover
             // and title form the second column, and next and quieter wrap into the third. Creation
             // order therefore decides the on-screen layout.
-            Button Zurück1 = new Button
+            Button Zurück = new Button
             {
                 Parent = Anzeigebereich,
                 Width = ((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit))) - (A * 2),
@@ -420,24 +420,24 @@ namespace Dalrono
 
             // The lambda reads the static field dplayer when clicked, so it always acts on the
             // player current at that moment, not the one present when the button was made.
-            Zurück1.Click += (s, ev) =>
+            Zurück.Click += (s, ev) =>
             {
                 deezerzurück(s, ev, dplayer);
             };
 
             if (Properties.Settings.Default.musikzurück != "")
             {
-                Zurück1.BackgroundImageLayout = ImageLayout.Zoom;
-                Zurück1.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikzurück);
+                Zurück.BackgroundImageLayout = ImageLayout.Zoom;
+                Zurück.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikzurück);
             }
             else
             {
-                Zurück1.Text = "Zurück";
+                Zurück.Text = "Zurück";
             }
 
             if (Properties.Settings.Default.lauter == true)
             {
-                Button lauter1 = new Button
+                Button lauter = new Button
                 {
                     Parent = Anzeigebereich,
                     Width = ((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit))) - (A * 2),
@@ -447,16 +447,16 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.toolbarfeld
                 };
 
-                lauter1.Click += Lauter_Click;
+                lauter.Click += Lauter_Click;
 
                 if (Properties.Settings.Default.lauterbild != "")
                 {
-                    lauter1.BackgroundImageLayout = ImageLayout.Zoom;
-                    lauter1.BackgroundImage = Image.FromFile(Properties.Settings.Default.lauterbild);
+                    lauter.BackgroundImageLayout = ImageLayout.Zoom;
+                    lauter.BackgroundImage = Image.FromFile(Properties.Settings.Default.lauterbild);
                 }
                 else
                 {
-                    lauter1.Text = "lauter";
+                    lauter.Text = "lauter";
                 }
             }
 
@@ -482,7 +482,7 @@ namespace Dalrono
             deezerlab.Font = new Font(System.Drawing.FontFamily.GenericSansSerif, 15);
             deezerlab.Size = new System.Drawing.Size((((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit)))) * (Convert.ToInt32(Properties.Settings.Default.breit) - 2)-20, 60);
 
-            Button weiter1 = new Button
+            Button weiter = new Button
             {
                 Parent = Anzeigebereich,
                 Width = ((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit))) - (A * 2),
@@ -492,24 +492,24 @@ namespace Dalrono
                 BackColor = Properties.Settings.Default.toolbarfeld
             };
             
-            weiter1.Click += (s, ev) =>
+            weiter.Click += (s, ev) =>
             {
                 deezerweiter(s, ev, dplayer);
             };
 
             if (Properties.Settings.Default.musikvor != "")
             {
-                weiter1.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikvor);
-                weiter1.BackgroundImageLayout = ImageLayout.Zoom;
+                weiter.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikvor);
+                weiter.BackgroundImageLayout = ImageLayout.Zoom;
             }
             else
             {
-                weiter1.Text = "Weiter";
+                weiter.Text = "Weiter";
             }
 
             if (Properties.Settings.Default.leiser == true)
             {
-                Button leiser1 = new Button
+                Button leiser = new Button
                 {
                     Parent = Anzeigebereich,
                     Width = ((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit))) - (A * 2),
@@ -519,16 +519,16 @@ namespace Dalrono
                     BackColor = Properties.Settings.Default.toolbarfeld
                 };
 
-                leiser1.Click += Leiser_Click;
+                leiser.Click += Leiser_Click;
 
                 if (Properties.Settings.Default.leiserbild != "")
                 {
-                    leiser1.BackgroundImageLayout = ImageLayout.Zoom;
-                    leiser1.BackgroundImage = Image.FromFile(Properties.Settings.Default.leiserbild);
+                    leiser.BackgroundImageLayout = ImageLayout.Zoom;
+                    leiser.BackgroundImage = Image.FromFile(Properties.Settings.Default.leiserbild);
                 }
                 else
                 {
-                    leiser1.Text = "leiser";
+                    leiser.Text = "leiser";
                 }
             }
 
@@ -1170,7 +1170,7 @@ namespace Dalrono
                 weiter.Text = "Nächste Seite";
             }
 
-            Button bahn = new Button
+            Button tonfeld = new Button
             {
                 Parent = Anzeigebereich,
                 Width = ((Anzeigebereich.Width - 15) / (Convert.ToInt32(Properties.Settings.Default.breit))) - (A * 2),
@@ -1179,16 +1179,16 @@ namespace Dalrono
                 FlatStyle = FlatStyle.Flat,
                 BackColor = Properties.Settings.Default.toolbarfeld
             };
-            bahn.Click += Ton_Click;
+            tonfeld.Click += Ton_Click;
 
             if (Properties.Settings.Default.buchton != "")
             {
-                bahn.BackgroundImage = Image.FromFile(Properties.Settings.Default.buchton);
-                bahn.BackgroundImageLayout = ImageLayout.Zoom;
+                tonfeld.BackgroundImage = Image.FromFile(Properties.Settings.Default.buchton);
+                tonfeld.BackgroundImageLayout = ImageLayout.Zoom;
             }
             else
             {
-                bahn.Text = "Ton wiedergeben";
+                tonfeld.Text = "Ton wiedergeben";
             }
 
             // Pages are the folder's jpg files in name order, as NTFS returns them. i is the
@@ -1413,16 +1413,16 @@ namespace Dalrono
 
             if (Properties.Settings.Default.Logo == true)
             {
-                WebClient client4 = new WebClient();
-                string url4 = "http://www.zdf.de/rss/podcast/video/zdf/kinder/logo";
+                WebClient client = new WebClient();
+                string url = "http://www.zdf.de/rss/podcast/video/zdf/kinder/logo";
                 // Each feed is saved to a file in the working directory and then loaded from
                 // there, so the process needs write access to that directory. A later run
                 // overwrites the file.
-                client4.DownloadFile(url4, "logo.xml");
+                client.DownloadFile(url, "logo.xml");
 
-                XmlDocument xmlDoc4 = new XmlDocument();
-                xmlDoc4.Load("logo.xml");
-                foreach (XmlNode node in xmlDoc4.SelectNodes("//channel/item"))
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load("logo.xml");
+                foreach (XmlNode node in xmlDoc.SelectNodes("//channel/item"))
                 {
                     XmlNode title = node.SelectSingleNode("title");
                     XmlNode media = node.SelectSingleNode("enclosure");
@@ -1441,14 +1441,14 @@ namespace Dalrono
                     
                     if (Properties.Settings.Default.newssymbol == true)
                     {
-                        string[] text2 = title.InnerText.Split(' ');
+                        string[] wörter = title.InnerText.Split(' ');
 
                         // The weekday icon is picked from the title's third space-separated word
                         // with its last five characters removed, and that must equal a German
                         // weekday name. A title with fewer than three words, or a third word
                         // shorter than five characters, throws here. Unmatched names leave the
                         // tile without image or text.
-                        switch (text2[2].Remove(text2[2].Length-5,5))
+                        switch (wörter[2].Remove(wörter[2].Length-5,5))
                         {
                             case "Montag": news.BackgroundImage = Dalrono.Properties.Resources.montag; break;
                             case "Dienstag": news.BackgroundImage = Dalrono.Properties.Resources.dienstag; break;
@@ -1472,14 +1472,14 @@ namespace Dalrono
 
             if (Properties.Settings.Default.Tagesschau == true)
             {
-                WebClient client1 = new WebClient();
-                string url1 = "http://www.tagesschau.de/export/video-podcast/webl/tagesschau/";
-                client1.DownloadFile(url1, "TS.xml");
+                WebClient client = new WebClient();
+                string url = "http://www.tagesschau.de/export/video-podcast/webl/tagesschau/";
+                client.DownloadFile(url, "TS.xml");
 
-                XmlDocument xmlDoc1 = new XmlDocument();
-                xmlDoc1.Load("TS.xml");
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load("TS.xml");
 
-                foreach (XmlNode node in xmlDoc1.SelectNodes("//channel/item"))
+                foreach (XmlNode node in xmlDoc.SelectNodes("//channel/item"))
                 {
 
                     XmlNode title = node.SelectSingleNode("title");
@@ -1505,13 +1505,13 @@ namespace Dalrono
 
             if (Properties.Settings.Default.Heute == true)
             {
-                WebClient client3 = new WebClient();
-                string url3 = "http://www.zdf.de/rss/podcast/video/zdf/nachrichten/heute-sendungen";
-                client3.DownloadFile(url3, "Heute.xml");
+                WebClient client = new WebClient();
+                string url = "http://www.zdf.de/rss/podcast/video/zdf/nachrichten/heute-sendungen";
+                client.DownloadFile(url, "Heute.xml");
 
-                XmlDocument xmlDoc3 = new XmlDocument();
-                xmlDoc3.Load("Heute.xml");
-                foreach (XmlNode node in xmlDoc3.SelectNodes("//channel/item"))
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load("Heute.xml");
+                foreach (XmlNode node in xmlDoc.SelectNodes("//channel/item"))
                 {
                     XmlNode title = node.SelectSingleNode("title");
                     XmlNode media = node.SelectSingleNode("enclosure");
@@ -1536,13 +1536,13 @@ namespace Dalrono
 
             if (Properties.Settings.Default.Wissen == true)
             {
-                WebClient client4 = new WebClient();
-                string url4 = "http://www1.wdr.de/mediathek/video/podcast/channel-wissen-macht-ah-100.podcast";
-                client4.DownloadFile(url4, "Wissen.xml");
+                WebClient client = new WebClient();
+                string url = "http://www1.wdr.de/mediathek/video/podcast/channel-wissen-macht-ah-100.podcast";
+                client.DownloadFile(url, "Wissen.xml");
 
-                XmlDocument xmlDoc4 = new XmlDocument();
-                xmlDoc4.Load("Wissen.xml");
-                foreach (XmlNode node in xmlDoc4.SelectNodes("//channel/item"))
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load("Wissen.xml");
+                foreach (XmlNode node in xmlDoc.SelectNodes("//channel/item"))
                 {
                     XmlNode title = node.SelectSingleNode("title");
                     XmlNode media = node.SelectSingleNode("enclosure");
@@ -1996,14 +1996,14 @@ namespace Dalrono
 
         private void Leerfelder()
         {
-            Button neu3 = new Button();
-            neu3.Parent = leisteoben;
-            neu3.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
-            neu3.Height = (leisteoben.Height) - (A * 2);
-            neu3.Margin = new Padding(A, A, A, A);
-            neu3.Enabled = false;
-            neu3.BackColor = Properties.Settings.Default.toolbarfeld;
-            neu3.FlatStyle= FlatStyle.Flat;
+            Button leer = new Button();
+            leer.Parent = leisteoben;
+            leer.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
+            leer.Height = (leisteoben.Height) - (A * 2);
+            leer.Margin = new Padding(A, A, A, A);
+            leer.Enabled = false;
+            leer.BackColor = Properties.Settings.Default.toolbarfeld;
+            leer.FlatStyle= FlatStyle.Flat;
         }
 
         /// <summary>
@@ -2014,26 +2014,26 @@ namespace Dalrono
         {
             if(seite!="haupt")
             { 
-                Button neu11 = new Button();
-                neu11.Parent = leisteoben;
-                neu11.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
-                neu11.Height = (leisteoben.Height) - (A * 2);
-                neu11.Margin = new Padding(A, A, A, A);
-                neu11.FlatStyle = FlatStyle.Flat;
+                Button zurück = new Button();
+                zurück.Parent = leisteoben;
+                zurück.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
+                zurück.Height = (leisteoben.Height) - (A * 2);
+                zurück.Margin = new Padding(A, A, A, A);
+                zurück.FlatStyle = FlatStyle.Flat;
 
-                neu11.Click += Schließen_Click;
+                zurück.Click += Schließen_Click;
 
                 if (File.Exists(Properties.Settings.Default.zurückbild))
                 {
-                    neu11.BackgroundImage = Image.FromFile(Properties.Settings.Default.zurückbild);
-                    neu11.BackgroundImageLayout = ImageLayout.Zoom;
+                    zurück.BackgroundImage = Image.FromFile(Properties.Settings.Default.zurückbild);
+                    zurück.BackgroundImageLayout = ImageLayout.Zoom;
 
                 }
                 else
                 {
-                    neu11.Text = "zurück";
+                    zurück.Text = "zurück";
                 }
-                neu11.BackColor = Properties.Settings.Default.zurückfarbe;
+                zurück.BackColor = Properties.Settings.Default.zurückfarbe;
             }
             else if(Properties.Settings.Default.schließen.ToString() == "True")
             {
@@ -2219,53 +2219,53 @@ namespace Dalrono
 
         private void Deezerfeld()
         {
-            Button neu4 = new Button();
-            neu4.Parent = leisteoben;
-            neu4.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
-            neu4.Height = (leisteoben.Height) - (A * 2);
-            neu4.Margin = new Padding(A, A, A, A);
-            neu4.FlatStyle = FlatStyle.Flat;
-            neu4.BackColor = Properties.Settings.Default.deezerback;
+            Button deezer = new Button();
+            deezer.Parent = leisteoben;
+            deezer.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
+            deezer.Height = (leisteoben.Height) - (A * 2);
+            deezer.Margin = new Padding(A, A, A, A);
+            deezer.FlatStyle = FlatStyle.Flat;
+            deezer.BackColor = Properties.Settings.Default.deezerback;
             // Deezerändern looks up this button by this name, so the name must stay "Deezer".
-            neu4.Name = "Deezer";
+            deezer.Name = "Deezer";
 
             if (File.Exists(Properties.Settings.Default.deezerbild))
             {
-                neu4.BackgroundImageLayout = ImageLayout.Zoom;
-                neu4.BackgroundImage = Image.FromFile(Properties.Settings.Default.deezerbild);
+                deezer.BackgroundImageLayout = ImageLayout.Zoom;
+                deezer.BackgroundImage = Image.FromFile(Properties.Settings.Default.deezerbild);
             }
             else
             {
-                neu4.Text = "Deezer";
+                deezer.Text = "Deezer";
             }
-            neu4.Click += Deezer_Click;
+            deezer.Click += Deezer_Click;
             // The field stays disabled until the connectivity thread reports the API host
             // reachable.
-            neu4.Enabled = false;
+            deezer.Enabled = false;
 
-            leisteoben.Controls.Add(neu4);
+            leisteoben.Controls.Add(deezer);
         }
 
         private void Musikfeld()
         {
-            Button neu2 = new Button();
-            neu2.Parent = leisteoben;
-            neu2.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
-            neu2.Height = (leisteoben.Height) - (A * 2);
-            neu2.Margin = new Padding(A, A, A, A);
-            neu2.Enabled = true;
-            neu2.FlatStyle = FlatStyle.Flat;
-            neu2.BackColor = Properties.Settings.Default.musikback;
-            neu2.Click += Musik_Click;
+            Button musik = new Button();
+            musik.Parent = leisteoben;
+            musik.Width = (leisteoben.Width / Convert.ToInt32(Properties.Settings.Default.breit)) - (A * 2);
+            musik.Height = (leisteoben.Height) - (A * 2);
+            musik.Margin = new Padding(A, A, A, A);
+            musik.Enabled = true;
+            musik.FlatStyle = FlatStyle.Flat;
+            musik.BackColor = Properties.Settings.Default.musikback;
+            musik.Click += Musik_Click;
 
             if (File.Exists(Properties.Settings.Default.musikbild))
             {
-                neu2.BackgroundImageLayout=ImageLayout.Zoom;
-                neu2.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikbild);
+                musik.BackgroundImageLayout=ImageLayout.Zoom;
+                musik.BackgroundImage = Image.FromFile(Properties.Settings.Default.musikbild);
             }
             else
             {
-                neu2.Text = "Musik";
+                musik.Text = "Musik";
             }
         }
 
@@ -2420,10 +2420,10 @@ namespace Dalrono
         {
             // The pause button is made always interactive before the toggle, so it stays exempt
             // when gaze interaction is turned off for everything else.
-            Button a = sender as Button;
+            Button pause = sender as Button;
             if (Properties.Settings.Default.tobii.ToString() == "True")
             {
-                a.GetInteractionRegion().AlwaysInteractive = true;
+                pause.GetInteractionRegion().AlwaysInteractive = true;
             }
             // Switches gaze interaction off for the whole application, or back on.
             if (TecClient.InteractionMode == InteractionMode.Interactive)
