@@ -53,7 +53,7 @@ namespace Dalrono
         /// Number of tiles built for the current list. Toolbarleiste uses it to decide whether
         /// scroll fields are needed.
         /// </summary>
-        private int indexes;
+        private int anzahlkacheln;
         private double zeit;
         /// <summary>
         /// Current page within bilder.
@@ -172,7 +172,7 @@ namespace Dalrono
             connect.ConnectOfflineMode();
             connect.SetSmartCache("C:/dztemp", 2000000);
 
-            indexes = 0;
+            anzahlkacheln = 0;
             Anzeigebereich.Visible = false;
             Anzeigebereich.Controls.Clear();
             Anzeigebereich.BackColor = Properties.Settings.Default.deezerback;
@@ -186,7 +186,7 @@ namespace Dalrono
                     Height = ((Anzeigebereich.Height-15) / (Convert.ToInt32(Properties.Settings.Default.hoch) - 1)) - (A * 2),
                     Margin = new Padding(A, A, A, A),
                     TabStop = true,
-                    TabIndex = indexes,
+                    TabIndex = anzahlkacheln,
                     BackgroundImage = Dalrono.Properties.Resources.deezer,
                     BackgroundImageLayout = ImageLayout.Zoom,
                     Tag = "flow",
@@ -195,7 +195,7 @@ namespace Dalrono
                 };
 
                 flow.Click += Kachel_Click;
-                indexes++;
+                anzahlkacheln++;
             }
 
             // The request returns at most 100 albums.
@@ -217,7 +217,7 @@ namespace Dalrono
                     Height = ((Anzeigebereich.Height-15) / (Convert.ToInt32(Properties.Settings.Default.hoch) - 1)) - (A * 2),
                     Margin = new Padding(A, A, A, A),
                     TabStop = true,
-                    TabIndex = indexes,
+                    TabIndex = anzahlkacheln,
                     BackgroundImage = GetImageFromURL(coverklein.InnerText),
                     BackgroundImageLayout = ImageLayout.Zoom,
                     Tag = albumid.InnerText,
@@ -227,7 +227,7 @@ namespace Dalrono
                    
                 neu.Click += Kachel_Click;
                    
-                indexes++;
+                anzahlkacheln++;
             }
 
             if (Properties.Settings.Default.deezerempf == true)
@@ -249,7 +249,7 @@ namespace Dalrono
                         Height = ((Anzeigebereich.Height-15) / (Convert.ToInt32(Properties.Settings.Default.hoch) - 1)) - (A * 2),
                         Margin = new Padding(A, A, A, A),
                         TabStop = true,
-                        TabIndex = indexes,
+                        TabIndex = anzahlkacheln,
                         BackgroundImageLayout = ImageLayout.Zoom,
                         Tag = albumid.InnerText,
                         FlatStyle = FlatStyle.Flat,
@@ -259,7 +259,7 @@ namespace Dalrono
                     empfehlung.Click += Kachel_Click;
 
                     empfehlung.BackgroundImage = GetImageFromURL(coverklein.InnerText);
-                    indexes++;
+                    anzahlkacheln++;
                 }
             }
             
@@ -805,7 +805,7 @@ namespace Dalrono
         {
             Anzeigebereich.Visible = false;
             Anzeigebereich.BackColor = Properties.Settings.Default.musikback;
-            indexes = 0;
+            anzahlkacheln = 0;
             ParentDirectory = new DirectoryInfo(Properties.Settings.Default.musikpfad);
 
             foreach (DirectoryInfo dir in ParentDirectory.GetDirectories())
@@ -844,7 +844,7 @@ namespace Dalrono
                 {
                     buch.Text = dir.Name;
                 }
-                indexes++;
+                anzahlkacheln++;
             }
             Anzeigebereich.Visible = true;
         }
@@ -1053,7 +1053,7 @@ namespace Dalrono
         {
             Anzeigebereich.Visible = false;
             Anzeigebereich.BackColor = Properties.Settings.Default.buchback;
-            indexes = 0;
+            anzahlkacheln = 0;
             ParentDirectory = new DirectoryInfo(Properties.Settings.Default.buchpfad);
 
             foreach (DirectoryInfo dir in ParentDirectory.GetDirectories())
@@ -1090,7 +1090,7 @@ namespace Dalrono
                 {
                     buch.Text = dir.Name;
                 }
-                indexes++;
+                anzahlkacheln++;
             }
             Anzeigebereich.Visible = true;
             Tobiifertig();
@@ -1216,7 +1216,7 @@ namespace Dalrono
         {
             Anzeigebereich.Visible = false;
             Anzeigebereich.BackColor = Properties.Settings.Default.bildback;
-            indexes = 0;
+            anzahlkacheln = 0;
             ParentDirectory = new DirectoryInfo(Properties.Settings.Default.bildpfad);
 
             foreach (DirectoryInfo dir in ParentDirectory.GetDirectories())
@@ -1253,7 +1253,7 @@ namespace Dalrono
                 {
                     bild.Text = dir.Name;
                 }
-                indexes++;
+                anzahlkacheln++;
             }
             Anzeigebereich.Visible = true;
             Tobiifertig();
@@ -1349,7 +1349,7 @@ namespace Dalrono
             Anzeigebereich.Visible = false;
             Anzeigebereich.BackColor = Properties.Settings.Default.videoback;
             
-            indexes = 0;
+            anzahlkacheln = 0;
             ParentDirectory = new DirectoryInfo(Properties.Settings.Default.videopfad);
 
             // The extension test is case-sensitive, so ".AVI" or ".MP4" files are not listed.
@@ -1381,7 +1381,7 @@ namespace Dalrono
                 {
                     bild.Text = d.Name;
                 }
-                indexes++;
+                anzahlkacheln++;
             }
             Anzeigebereich.Visible = true;
             Tobiifertig();
@@ -1409,7 +1409,7 @@ namespace Dalrono
         private void News()
         {
             Anzeigebereich.BackColor = Properties.Settings.Default.newsback;
-            indexes = 0;
+            anzahlkacheln = 0;
 
             if (Properties.Settings.Default.Logo == true)
             {
@@ -1466,7 +1466,7 @@ namespace Dalrono
 
                     }
                     news.Click += Kachel_Click;
-                    indexes++;
+                    anzahlkacheln++;
                 }
             }
 
@@ -1498,7 +1498,7 @@ namespace Dalrono
                         Text = title.InnerText
                     };
                     news.Click += Kachel_Click;
-                    indexes++;
+                    anzahlkacheln++;
 
                 }
             }
@@ -1529,7 +1529,7 @@ namespace Dalrono
                         Text = title.InnerText
                     };
                     news.Click += Kachel_Click;
-                    indexes++;
+                    anzahlkacheln++;
 
                 }
             }
@@ -1560,7 +1560,7 @@ namespace Dalrono
                         Text = title.InnerText
                     };
                     news.Click += Kachel_Click;
-                    indexes++;
+                    anzahlkacheln++;
 
                 }
             }
@@ -1824,9 +1824,9 @@ namespace Dalrono
                 }
                 // Paging is needed only when the tiles fill more than one screen. With hoch = 4
                 // and breit = 6, one screen shows (4 - 1) * 6 = 18 tiles, so scroll fields appear
-                // from the 19th tile on. This relies on indexes having been counted by the section
-                // builder before this method runs.
-                if (indexes > ((Convert.ToInt32(Properties.Settings.Default.hoch) - 1) * Convert.ToInt32(Properties.Settings.Default.breit)))
+                // from the 19th tile on. This relies on anzahlkacheln having been counted by the
+                // section builder before this method runs.
+                if (anzahlkacheln > ((Convert.ToInt32(Properties.Settings.Default.hoch) - 1) * Convert.ToInt32(Properties.Settings.Default.breit)))
                 {
                     
                     VorherigeSeite();
@@ -1902,7 +1902,7 @@ namespace Dalrono
                 // On the right the row is padded so the last one or two columns stay free. If
                 // rechts is set, these hold scroll-down and then close; otherwise they hold only
                 // scroll-down.
-                if (indexes > ((Convert.ToInt32(Properties.Settings.Default.hoch)-1) * Convert.ToInt32(Properties.Settings.Default.breit)))
+                if (anzahlkacheln > ((Convert.ToInt32(Properties.Settings.Default.hoch)-1) * Convert.ToInt32(Properties.Settings.Default.breit)))
                 {
                     if (Properties.Settings.Default.rechts.ToString() == "True")
                     {
@@ -2350,7 +2350,7 @@ namespace Dalrono
             }
             else
             {
-                indexes = 0;
+                anzahlkacheln = 0;
                 switch (seite)
                 {
                     case "flow":
