@@ -58,7 +58,7 @@ namespace Dalrono
         /// <summary>
         /// Current page within bilder.
         /// </summary>
-        private int i;
+        private int bildindex;
         private string[] bilder;
         public bool online;
         public Thread onlinetest;
@@ -1191,8 +1191,8 @@ namespace Dalrono
                 tonfeld.Text = "Ton wiedergeben";
             }
 
-            // Pages are the folder's jpg files in name order, as NTFS returns them. i is the
-            // current page and is reset to 0 by Kachel_Click before this runs.
+            // Pages are the folder's jpg files in name order, as NTFS returns them. bildindex is
+            // the current page and is reset to 0 by Kachel_Click before this runs.
             bilder = Directory.GetFiles(buch, "*.jpg").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             // A folder without pages opens empty and without sound; the next field leads back to
             // the list.
@@ -1202,13 +1202,13 @@ namespace Dalrono
                 musikpfad = "";
                 return;
             }
-            pictureBox1.ImageLocation = bilder[i];
+            pictureBox1.ImageLocation = bilder[bildindex];
 
             // The picture book's sound file is the page image path with "JPG" and then "jpg"
             // swapped for the wav form. For example, "D:\Buch\Seite1.jpg" becomes
             // "D:\Buch\Seite1.wav". The swap applies to the whole path, folder names included.
             // From here on musikpfad holds this sound path, not a music folder.
-            string ton = bilder[i].Replace("JPG", "WAV");
+            string ton = bilder[bildindex].Replace("JPG", "WAV");
             musikpfad = ton.Replace("jpg","wav");
         }
 
@@ -1339,7 +1339,7 @@ namespace Dalrono
                 pictureBox1.Image = null;
                 return;
             }
-            pictureBox1.ImageLocation = bilder[i];
+            pictureBox1.ImageLocation = bilder[bildindex];
 
         }
 
@@ -1593,14 +1593,14 @@ namespace Dalrono
                 // index follows the playlist position and is what an audiobook save records.
                 case "musik": axWindowsMediaPlayer1.Ctlcontrols.next(); index++; break;
                 case "deezer": break;
-                // Paging past the last page throws on bilder[i]. The catch treats that as the end
-                // of the book and returns to the book list.
+                // Paging past the last page throws on bilder[bildindex]. The catch treats that as the
+                // end of the book and returns to the book list.
                 case "buch": try
                 {
                     sp.Stop();
-                    i++;
-                    pictureBox1.ImageLocation = bilder[i];
-                    string ton = bilder[i].Replace("JPG", "WAV");
+                    bildindex++;
+                    pictureBox1.ImageLocation = bilder[bildindex];
+                    string ton = bilder[bildindex].Replace("JPG", "WAV");
                     musikpfad = ton.Replace("jpg", "wav");
                     // With autoton, each new page plays its sound straight away through the shared
                     // SoundPlayer.
@@ -1617,8 +1617,8 @@ namespace Dalrono
                 case "bild": try
                 {
 
-                    i++;
-                    pictureBox1.ImageLocation = bilder[i];
+                    bildindex++;
+                    pictureBox1.ImageLocation = bilder[bildindex];
                 }
                 catch { 
                         Füllen();
@@ -1640,12 +1640,12 @@ namespace Dalrono
                 case "deezer": break;
                 case "buch":
                     // The guard keeps the first page as the lower limit.
-                    if (i > 0)
+                    if (bildindex > 0)
                     {
                         sp.Stop();
-                        i--;
-                        pictureBox1.ImageLocation = bilder[i];
-                        string ton = bilder[i].Replace("JPG", "WAV");
+                        bildindex--;
+                        pictureBox1.ImageLocation = bilder[bildindex];
+                        string ton = bilder[bildindex].Replace("JPG", "WAV");
                         musikpfad = ton.Replace("jpg", "wav");
 
 
@@ -1653,10 +1653,10 @@ namespace Dalrono
                     break;
 
 
-                case "bild": if (i > 0)
+                case "bild": if (bildindex > 0)
                     {
-                        i--;
-                        pictureBox1.ImageLocation = bilder[i];
+                        bildindex--;
+                        pictureBox1.ImageLocation = bilder[bildindex];
                     }; break;
 
 
@@ -1724,7 +1724,7 @@ namespace Dalrono
                 Hörbuchsave(musikpfad, index);
             }
             index = 0;
-            i = 0;
+            bildindex = 0;
             hörbuch = false;
             Anzeigebereich.FlowDirection = FlowDirection.TopDown;
             Toolbarleiste();
@@ -2409,7 +2409,7 @@ namespace Dalrono
                         
                         break;
                     case "video": axWindowsMediaPlayer1.Ctlcontrols.stop(); seite = "haupt"; Haupt_Load(sender, e); break;
-                    case "buch": sp.Stop(); i = 0; seite = "haupt"; Haupt_Load(sender, e); break;
+                    case "buch": sp.Stop(); bildindex = 0; seite = "haupt"; Haupt_Load(sender, e); break;
                     case "bild": seite = "haupt"; Haupt_Load(sender, e); break;
 
                 }
